@@ -1,0 +1,7 @@
+namespace IxbeRo
+{
+	public interface ITableColumn
+	{
+		string Name{get;}
+	}
+}

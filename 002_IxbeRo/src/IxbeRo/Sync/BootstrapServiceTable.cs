@@ -1,0 +1,12 @@
+namespace IxbeRo.Sync
+{
+	public class BootstrapServiceTable
+	{
+		public BootstrapService Boot;
+		public BootstrapServiceTable ()
+		{
+		}
+		public string TableName { get; set; }
+		public string CreateTable { get; set; }
+	}
+}

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Json;
+
+namespace PelvoFen.Domain.Applications
+{
+	/// <summary>
+	/// Form application.
+	/// </summary>
+	public class FormApplication
+	{
+		/// <summary>
+		/// Gets or sets the name.
+		/// </summary>
+		/// <value>The name.</value>
+		public string Name{ get; set;}
+
+		/// <summary>
+		/// Gets or sets the number.
+		/// </summary>
+		/// <value>The number.</value>
+		public string Number{ get; set;}
+
+		/// <summary>
+		/// Gets or sets the description.
+		/// </summary>
+		/// <value>The description.</value>
+		public string Description{ get; set;}
+
+		/// <summary>
+		/// Gets or sets the json.
+		/// </summary>
+		/// <value>The json.</value>
+		public string Json{ get; set;}
+
+		/// <summary>
+		/// Froms the specified json.
+		/// </summary>
+		/// <returns>The form applications from the specified json.</returns>
+		/// <param name="json">Json.</param>
+		public static List<FormApplication> From(string json)
+		{
+			List<FormApplication> forms = new List<FormApplication> ();
+			// Expects a JSON array of objects. An empty array yields an empty list.
+			JsonValue formsArray = JsonValue.Parse (json);
+			for (int i = 0; i < formsArray.Count; i++) {
+				// Every element must carry all four keys, Name, Number, Description and Json, each
+				// holding a string value.
+				forms.Add( new FormApplication { 
+					Name = (string)formsArray[i]["Name"],
+					Number = (string)formsArray[i]["Number"] ,
+					Description = (string)formsArray[i]["Description"],
+					Json = (string)formsArray[i]["Json"] 
+				});
+			}
+			return forms;
+		}
+	}
+}
