@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using Mono.Data.Sqlite;
 
 namespace IxbeRo
 {
@@ -67,6 +69,24 @@ namespace IxbeRo
 			// The leading and trailing spaces let the caller append this straight after "SELECT *
 			// FROM Agent ".
 			return " WHERE AgentNumber LIKE '" + (districtBelogingTo ?? string.Empty).Replace("'", "''") + "%' ";
+		}
+
+		/// <summary>
+		/// The month the agent's database was built for, as the Agent rows carry it; null before the
+		/// first download.
+		/// </summary>
+		public string GetCurrentMonth()
+		{
+			var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), Database.Connection.DATABASE_NAME);
+			if (!File.Exists(path))
+				return null;
+			using (var cn = new SqliteConnection("Data Source=" + path + ";"))
+			using (var cmd = cn.CreateCommand())
+			{
+				cn.Open();
+				cmd.CommandText = "SELECT CurrentMonth FROM Agent WHERE CurrentMonth IS NOT NULL LIMIT 1";
+				return cmd.ExecuteScalar() as string;
+			}
 		}
 
 		#endregion

@@ -199,7 +199,7 @@ namespace IxbeRo
         /// When isWhere is true but there are no WHERE conditions yet, the ")" goes to the latest
         /// HAVING entry instead. If both lists are empty, nothing is added.
         /// </summary>
-        public void BraketEnd(bool isWhere)
+        public void BraketEnd(bool isWhere = true)
         {
             mBraketStart = false;
             mBraketOn = false;
@@ -351,7 +351,7 @@ namespace IxbeRo
             _parameters.Add(colName, value);
         }
 
-        public void SelectItem(IDbTable table, string colName, bool isDistinct)
+        public void SelectItem(IDbTable table, string colName, bool isDistinct = false)
         {
             if (isDistinct)
             {
@@ -365,7 +365,7 @@ namespace IxbeRo
         /// <summary>
         /// areDistinct is never used here, so no DISTINCT is added.
         /// </summary>
-        public void SelectAllItems(IDbTable tableToSelectFrom, bool areDistinct)
+        public void SelectAllItems(IDbTable tableToSelectFrom, bool areDistinct = false)
         {
             StringBuilder sb = new StringBuilder();
 

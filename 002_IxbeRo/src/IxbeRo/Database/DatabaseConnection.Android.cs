@@ -535,7 +535,7 @@ namespace IxbeRo.Database
 			return result;
 		}
 		
-		DbCommand GetDefaultCommand(){
+		SqliteCommand GetDefaultCommand(){
 			if(Connect()){
 				return cn.CreateCommand();
 			}

@@ -2,7 +2,6 @@ using System;
 using Newtonsoft.Json.Linq;
 using IxbeRo.Domain;
 using Newtonsoft.Json;
-using IxbeRo.Ocr;
 using Newtonsoft.Json.Serialization;
 
 namespace IxbeRo.Domain
@@ -14,19 +13,6 @@ namespace IxbeRo.Domain
 	{
 		Life,
 		Vehicle
-	}
-	
-	/// <summary>
-	/// Identifies where a transaction came from; equality is defined by the implementer.
-	/// </summary>
-	public interface ISourceDetails :IEquatable<ISourceDetails>
-	{
-		DateTime TransactionDate {get;}
-		int PageNumber{get;}
-		
-		CollectionType PayType {get;}
-		string Debit {get;}
-		string PolicyNumber {get;}
 	}
 	
 	public interface IBaseTransaction{
@@ -51,6 +37,8 @@ namespace IxbeRo.Domain
 	public enum SearchFor
 	{
 		Page,
-		Policy
+		Policy,
+		Agent = Page,
+		Collector = Policy
 	}
 }

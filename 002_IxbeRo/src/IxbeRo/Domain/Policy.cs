@@ -1,5 +1,4 @@
 using System;
-using IxbeRo.Data;
 
 namespace IxbeRo.Domain {
     public class Policy {

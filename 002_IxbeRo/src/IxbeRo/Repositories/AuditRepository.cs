@@ -1,6 +1,5 @@
 using Mono.Data.Sqlite;
 using IxbeRo.Database;
-using IxbeRo.Models.Audits;
 using System;
 using System.Text;
 

@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Linq;
 using System.Text;
 using IxbeRo.Domain;
-using IxbeRo.Exceptions;
 using IxbeRo.Database;
 using IxbeRo.Mappers;
 using IxbeRo.TableStructures;

@@ -43,7 +43,7 @@ namespace IxbeRo.Sync
               ExtraUrlParameters = extraUrlParams,
               PostItems = postItems
           };
-         return  serviceRequest.BuildWebRequest().DownloadFileOverwrittingExisting(file: file, configBeforeRequest:null);
+         return  serviceRequest.BuildWebRequest().DownloadFileOverwrittingExisting(directory: null, file: file);
 
       }
 

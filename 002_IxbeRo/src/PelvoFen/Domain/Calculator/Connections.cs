@@ -420,7 +420,7 @@ namespace PelvoFen.Domain.Calculator
             return oResult;
         }
 
-        public SqliteDataReader ExecReader(String strSql, SqliteParameter[] paramArr, bool bCommandTypeStoredProcedure, int iTimeout)
+        public SqliteDataReader ExecReader(String strSql, SqliteParameter[] paramArr = null, bool bCommandTypeStoredProcedure = false, int iTimeout = 15)
         {
             try
             {
@@ -452,7 +452,7 @@ namespace PelvoFen.Domain.Calculator
             return mSqlDataReader;
         }
 
-        public DataTable ExecDataTable(String strSql, SqliteParameter[] paramArr, bool bCommandTypeStoredProcedure, int iTimeout)
+        public DataTable ExecDataTable(String strSql, SqliteParameter[] paramArr = null, bool bCommandTypeStoredProcedure = false, int iTimeout = 15)
         {
             DataTable dt = new DataTable();
             try

@@ -7,7 +7,12 @@ namespace PelvoFen.Domain.Calculator
 	{
 		Primary,
 		Spouse,
-		Child
+		Child,
+		Principal = Primary,
+		PRIMARY_INSURED = Primary,
+		SPOUSE = Spouse,
+		CHILDREN = Child,
+		InsuredList = Child
 	}
 		
 	public interface IDecreasingTermPolicy

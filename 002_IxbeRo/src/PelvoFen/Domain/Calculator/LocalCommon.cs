@@ -13,7 +13,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Android.OS;
-using Android.Webkit;
 
 namespace PelvoFen.Domain.Calculator
 {

@@ -30,7 +30,7 @@ namespace PelvoFen.Domain.Calculator
         #region variables
         private InsuredType mInsuredType;
         [Serializable]
-        public enum Genders { Male, Female };
+        public enum Genders { Male, Female, MALE = Male };
         private Genders mGender;
         /// <summary>
         /// Default birth date keeps age calculations defined before a real date is set.

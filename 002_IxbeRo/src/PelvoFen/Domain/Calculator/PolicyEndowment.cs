@@ -27,7 +27,7 @@ namespace PelvoFen.Domain.Calculator
         decimal round1Face;
         decimal round5Premium;
         decimal round5Face;
-        public enum EndowmentTypes { TwentyYear, AtEighteen, AtSixtyFive };
+        public enum EndowmentTypes { TwentyYear, AtEighteen, AtSixtyFive, Endowment20yr = TwentyYear, Endowment18 = AtEighteen, Endowment65 = AtSixtyFive };
         private static readonly decimal DeathOnlyPercentage = 0.8m;
 
 
@@ -103,7 +103,7 @@ namespace PelvoFen.Domain.Calculator
             DBTransactions dbt = new DBTransactions();
             // Overwrites basicRate, unit, service_fee and plan_code, so the field default unit of
             // 1000 applies only until this call.
-            dbt.getBasicRateAndUnit(MyPerson, out basicRate, out unit, out service_fee, out plan_code);
+            dbt.getBasicRateAndUnit(MyPerson, ref basicRate, ref unit, ref service_fee, ref plan_code);
             return base.GetRates();
 
         }

@@ -80,11 +80,11 @@ namespace PelvoFen.Domain.Calculator
         {
             // this method is called from property MyPerson.set
             // and it does not seem right to do this, but it works fine.
-            decimal pbf;
+            decimal pbf = 0;
             DBTransactions dbt = new DBTransactions();
             // Overwrites unit along with the rider rates, so MinFace, MaxFace and the face menu
             // all depend on this call having run.
-            dbt.getBasicRateAndUnitAndRiders(MyPerson, out basicRate, out unit, out service_fee, out accDeathRate, out waiverRate, out pbf, out plan_code);
+            dbt.getBasicRateAndUnitAndRiders(MyPerson, ref basicRate, ref unit, ref service_fee, ref accDeathRate, ref waiverRate, ref pbf, ref plan_code);
             return base.GetRates();
         }
 

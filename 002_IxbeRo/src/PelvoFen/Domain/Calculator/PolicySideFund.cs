@@ -41,7 +41,7 @@ namespace PelvoFen.Domain.Calculator
 		#region ApplicationForms
 		public override string GetFormNumber()
 		{
-            return Enums.EApplicationForm.SideFund.Number;
+            return EApplicationForm.SideFund.Number;
 		}
 
         public override string PlanName
@@ -49,9 +49,9 @@ namespace PelvoFen.Domain.Calculator
             get { return "Side Fund"; }
         }
 
-        public override Enums.EApplicationForm GetBaseForm()
+        public override EApplicationForm GetBaseForm()
         {
-			return PelvoFen.Domain.Enums.EApplicationForm.SideFund;
+			return EApplicationForm.SideFund;
         }
         #endregion
         public override Person MyPerson

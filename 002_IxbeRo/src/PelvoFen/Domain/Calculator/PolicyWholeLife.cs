@@ -46,7 +46,7 @@ namespace PelvoFen.Domain.Calculator
 		#region ApplicationForms
 		public override string GetFormNumber()
 		{
-            return Enums.EApplicationForm.Form39.Number;
+            return EApplicationForm.Form39.Number;
 		}
 
         #endregion

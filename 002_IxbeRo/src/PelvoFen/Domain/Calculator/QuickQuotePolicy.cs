@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Json;
 using System.Linq;
 using PelvoFen.Domain.Applications;
-using PelvoFen.Domain.BasicTypes;
 
 namespace PelvoFen.Domain.Calculator
 {
@@ -13,7 +12,7 @@ namespace PelvoFen.Domain.Calculator
 	/// </summary>
 	public abstract class QuickQuotePolicy : Policy
 	{
-        public enum AcceleratedBenefitRider{ None, ABR25, ABR50 };
+        public enum AcceleratedBenefitRider{ None, ABR25, ABR50, Plan1 = ABR25, Plan2 = ABR50 };
         protected delegate decimal premiumCalcDelegate(decimal face);
         public const string PATRIOT_ACT_FORM = "Patriot Act Form";
         public const string CONSENT_FORM = "Consent Form";
