@@ -1,0 +1,63 @@
+-- The server stand-in's data (invented): the tables of the agent's database renrelio.db3, which the
+-- server builds for each agent, and the server's own tables (PINs, e-sign prefixes, pushed rows).
+-- Agent 1201 is the district manager of district 12 (third character '0'); 1234 is an agent.
+CREATE TABLE Agent (AgentID INTEGER PRIMARY KEY, AgentNumber TEXT, AgentName TEXT, CurrentMonth TEXT, LastSync TEXT);
+CREATE TABLE Page (PageID INTEGER PRIMARY KEY, PageNumber INT, AgentNumber TEXT, CurrentMonth TEXT, AddressLine1 TEXT, AddressLine2 TEXT, AddressLine3 TEXT, City TEXT, State TEXT, Zip TEXT, TotPremium REAL, TotCollection REAL, WorstDLP TEXT, WorstDLPMult INT, IsAllEFT INT);
+CREATE TABLE Policy (PolicyID INTEGER PRIMARY KEY, PageID INT, PolicyNumber TEXT, PolicyPlan TEXT, Premium REAL, DLP TEXT, FirstName TEXT, LastName TEXT, Phone TEXT, EFTIndicator INT, IsPage INT, OrigDLPMult INT, CurDLPMult INT, AgentNumber TEXT, NumberPlan TEXT, SSN TEXT, LastIssue INT, PayDay INT, PDUpdated INT, FaceAmount REAL, PDAID TEXT);
+CREATE TABLE Transactions (TransactionID INTEGER PRIMARY KEY, Amount REAL, AgentNumber TEXT, PolicyNumber TEXT, PolicyPlan TEXT, TransactionDate TEXT, UploadDate TEXT, CollectingAgent TEXT, BatchNumber TEXT, PDABatchStatus TEXT, ClosedBatchTimeStamp TEXT, CurrentMonth TEXT, CurDLPMult INT, PagePremium REAL,
+  NonCashOption1Type INT, NonCashOption1Number TEXT, NonCashOption1Amt REAL, NonCashOption2Type INT, NonCashOption2Number TEXT, NonCashOption2Amt REAL, NonCashOption3Type INT, NonCashOption3Number TEXT, NonCashOption3Amt REAL,
+  Reason TEXT, CollectionType TEXT, DepositStamp TEXT, SentToMain INT, Source TEXT, PDAID TEXT);
+CREATE TABLE OtherBusiness (OtherBusinessID INTEGER PRIMARY KEY, Application TEXT, PlanNumber TEXT, Amount REAL, AgentNumber TEXT, TransDate TEXT, IsNewBusiness INT, PolicyNumber TEXT, UploadDate TEXT, CurrentMonth TEXT, NonCashOptionType INT, NonCashOptionNumber TEXT, NonCashOptionAmt REAL, Premium REAL, PremMult INT, Name TEXT, PhoneNumber TEXT, UploadedFlag INT, BatchNumber TEXT, PDABatchStatus TEXT, ClosedBatchTimeStamp TEXT, CollectionType TEXT, DepositStamp TEXT, SentToMain INT, Source TEXT, PDAID TEXT);
+CREATE TABLE Audit (AuditID INTEGER PRIMARY KEY, CreationDate TEXT, Description TEXT, Type INT, AgentNumber TEXT, PDAID TEXT);
+CREATE TABLE Client (Id INTEGER PRIMARY KEY, FirstName TEXT, MiddleNameInitial TEXT, Paternal TEXT, Maternal TEXT, Telephone1 TEXT);
+CREATE TABLE Vehicle (Id INTEGER PRIMARY KEY, ClientId INT, SSN TEXT, SSNL4 TEXT, LicensePlate TEXT, LicenseExpirationMonth INT, LicenseExpirationYear INT, Maker TEXT, Model TEXT, Year INT, SalesDate TEXT, RenewalDate TEXT, VIN TEXT, RegistrationNumber TEXT, PlanCode TEXT, DebitNumber TEXT, PageId INT, PolicyAmount REAL, PaidAmount REAL, Company TEXT,
+  TransferToLicensePlate TEXT, TransferToLicenseExpirationMonth INT, TransferToLicenseExpirationYear INT, PolicyID INT, Installments INT, PolicyNumber TEXT, Status TEXT);
+CREATE TABLE PolicyLoans (PolicyNumber TEXT, POName TEXT, PolicyPlan TEXT);
+CREATE TABLE NonCashTypes (NonCashTypeID INTEGER PRIMARY KEY, Description TEXT);
+
+-- The server's own tables: never copied into an agent's download.
+CREATE TABLE AgentPin (AgentNumber TEXT PRIMARY KEY, PIN TEXT, SecretaryPIN TEXT);
+CREATE TABLE ESignPrefix (Prefix TEXT PRIMARY KEY, AgentNumber TEXT);
+
+INSERT INTO Agent VALUES (1, '1201', 'MARIA RIVERA', '2026-12-01T00:00:00', '2026-12-01T08:00:00');
+INSERT INTO Agent VALUES (2, '1234', 'JOSE ORTIZ', '2026-12-01T00:00:00', '2026-12-01T08:30:00');
+INSERT INTO AgentPin VALUES ('1201', '7301', '4120');
+INSERT INTO AgentPin VALUES ('1234', '7334', '4134');
+
+INSERT INTO NonCashTypes VALUES (1, 'Cheque');
+INSERT INTO NonCashTypes VALUES (2, 'Money Order');
+INSERT INTO NonCashTypes VALUES (3, 'Debit Card');
+
+INSERT INTO Page VALUES (1, 101, '1234', '2026-12-01T00:00:00', '12 CALLE SOL', 'URB. LAS FLORES', '', 'PONCE', 'PR', '00716', 60.5, 0, '2026-10-01T00:00:00', 10, NULL);
+INSERT INTO Page VALUES (2, 102, '1234', '2026-12-01T00:00:00', '45 AVE. CENTRAL', '', '', 'PONCE', 'PR', '00717', 32.0, 12.0, '2026-11-01T00:00:00', 11, NULL);
+INSERT INTO Page VALUES (3, 103, '1234', '2026-12-01T00:00:00', '8 CALLE LUNA', '', '', 'JUANA DIAZ', 'PR', '00795', 25.0, 0, '2026-11-01T00:00:00', 11, 1);
+INSERT INTO Page VALUES (4, 201, '1201', '2026-12-01T00:00:00', '3 CALLE MAR', '', '', 'SALINAS', 'PR', '00751', 41.25, 0, '2026-09-01T00:00:00', 9, NULL);
+
+INSERT INTO Policy VALUES (1, 1, '1000101', '01201', 25.5, '2026-10-01T00:00:00', 'ANA', 'TORRES', '787-555-0101', 0, 1, 10, 10, '1234', '01201', '583-11-0101', 1, 5, 0, 10000, NULL);
+INSERT INTO Policy VALUES (2, 1, '1000102', '01203', 20.0, '2026-11-01T00:00:00', 'LUIS', 'TORRES', '787-555-0101', 0, 0, 11, 11, '1234', '01203', '583-11-0102', 0, 5, 0, 8000, NULL);
+INSERT INTO Policy VALUES (3, 1, '1000103', '02100', 15.0, '2026-11-01T00:00:00', 'ROSA', 'TORRES', '787-555-0101', 0, 0, 11, 11, '1234', '02100', '583-11-0103', 0, 5, 0, 5000, NULL);
+INSERT INTO Policy VALUES (4, 2, '1000201', '01201', 32.0, '2026-11-01T00:00:00', 'PEDRO', 'SANTIAGO', '787-555-0201', 0, 1, 11, 11, '1234', '01201', '583-11-0201', 1, 15, 0, 12000, NULL);
+INSERT INTO Policy VALUES (5, 3, '1000301', '01201', 25.0, '2026-11-01T00:00:00', 'CARMEN', 'VEGA', '787-555-0301', 1, 1, 11, 11, '1234', '01201', '583-11-0301', 1, 20, 0, 9000, NULL);
+INSERT INTO Policy VALUES (6, 4, '2000101', '01201', 41.25, '2026-09-01T00:00:00', 'JUAN', 'COLON', '787-555-0401', 0, 1, 9, 9, '1201', '01201', '583-11-0401', 1, 10, 0, 15000, NULL);
+
+INSERT INTO Transactions (TransactionID, Amount, AgentNumber, PolicyNumber, PolicyPlan, TransactionDate, UploadDate, CollectingAgent, BatchNumber, PDABatchStatus, CurrentMonth, CurDLPMult, PagePremium, NonCashOption1Type, NonCashOption1Number, NonCashOption1Amt, CollectionType, SentToMain, Source)
+  VALUES (1, 12.0, '1234', '1000201', '01201', '2026-12-02T10:15:00', '2026-12-02T18:00:00', '1234', '0215', 'P', '2026-12-01T00:00:00', 11, 32.0, 1, '5521', 12.0, 'PRM', 1, 'PDA');
+
+INSERT INTO OtherBusiness (OtherBusinessID, Application, PlanNumber, Amount, AgentNumber, TransDate, IsNewBusiness, PolicyNumber, UploadDate, CurrentMonth, NonCashOptionType, NonCashOptionNumber, NonCashOptionAmt, Premium, PremMult, Name, PhoneNumber, UploadedFlag, BatchNumber, PDABatchStatus, CollectionType, SentToMain, Source)
+  VALUES (1, 'A-5501', '01201', 30.0, '1234', '2026-12-03T11:00:00', 1, '', '2026-12-03T18:00:00', '2026-12-01T00:00:00', 0, '', 0, 30.0, 1, 'ELENA CRUZ', '787-555-0501', 1, '0011', 'P', 'PRN', 1, 'PDA');
+INSERT INTO OtherBusiness (OtherBusinessID, Application, PlanNumber, Amount, AgentNumber, TransDate, IsNewBusiness, PolicyNumber, UploadDate, CurrentMonth, NonCashOptionType, NonCashOptionNumber, NonCashOptionAmt, Premium, PremMult, Name, PhoneNumber, UploadedFlag, BatchNumber, PDABatchStatus, CollectionType, SentToMain, Source)
+  VALUES (2, '', '', 45.0, '1234', '2026-12-04T09:30:00', 0, '7000301', '2026-12-04T18:00:00', '2026-12-01T00:00:00', 0, '', 0, 45.0, 1, 'PABLO RIOS', '787-555-0601', 1, '0012', 'P', 'SRO-P', 1, 'PDA');
+
+INSERT INTO PolicyLoans VALUES ('3000101', 'ISABEL MORALES', '05100');
+
+INSERT INTO Client VALUES (1, 'PABLO', 'A', 'RIOS', 'LOPEZ', '787-555-0601');
+INSERT INTO Client VALUES (2, 'SONIA', '', 'MENDEZ', 'DIAZ', '787-555-0602');
+INSERT INTO Vehicle VALUES (1, 1, '583-22-0301', '0301', 'HXK-301', 6, 2027, 'TOYOTA', 'COROLLA', 2021, '2021-05-10T00:00:00', '2027-06-01T00:00:00', '2T1BURHE0MC000301', 'R-300301', 'SRO01', '1234', 1, 540.0, 45.0, 'AUTO SEGURO', '', 0, 0, 0, 12, '7000301', 'A');
+INSERT INTO Vehicle VALUES (2, 2, '583-22-0302', '0302', 'JMT-702', 2, 2027, 'HONDA', 'CIVIC', 2019, '2019-02-01T00:00:00', '2027-03-01T00:00:00', '2HGFC2F50KH000702', 'R-300702', 'SRO01', '1234', 2, 480.0, 0, 'AUTO SEGURO', '', 0, 0, 0, 12, '7000302', 'A');
+
+INSERT INTO ESignPrefix VALUES ('EA', NULL);
+INSERT INTO ESignPrefix VALUES ('EB', NULL);
+INSERT INTO ESignPrefix VALUES ('EC', NULL);
+INSERT INTO ESignPrefix VALUES ('ED', NULL);
+INSERT INTO ESignPrefix VALUES ('EE', NULL);
+INSERT INTO ESignPrefix VALUES ('EF', NULL);
