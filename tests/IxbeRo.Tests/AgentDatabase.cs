@@ -55,6 +55,8 @@ namespace IxbeRo.Tests
             }
         }
 
+        public int Int(string sql) => Convert.ToInt32(Scalar(sql));
+
         public PolicyRepository Policies => new PolicyRepository(Connection, new DataRowToPolicyMapper(Connection, new DataRowToInsuredDetailsMapper(Connection)), Logger);
 
         public PageRepository Pages => new PageRepository(Connection, new DataRowToPageMapper(Connection, new DataRowToAddressMapper(Connection)), Logger);
