@@ -76,7 +76,7 @@ namespace IxbeRo.Tests
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
 
-        sealed class NullLogger : ILogger
+        internal sealed class NullLogger : ILogger
         {
             public void Error(string error) { }
             public void Error(string tag, string error) { }

@@ -32,7 +32,7 @@ namespace IxbeRo.Sync
         if (value != null)
         {
           if (value.Scheme == "http" && value.AbsolutePath == "/" + DEFAULT_SERVICE_NAME + "/")
-            return value.Host;
+            return value.Authority;
           return value.ToString();
         }
         return null;
