@@ -90,15 +90,15 @@ INSERT INTO PlanControl (ControlCode, ProdId, [Desc], SmallDesc, FromAge, ToAge,
 -- "Whole Life" plan), and Family Plan reads 01B01/01B03 for the husband and 88FAM for the wife.
 -- A funeral plan's BasicRate is its whole monthly premium.  AD and WP are rider rates per 1000.
 CREATE TEMP TABLE hs (cc TEXT, pcode TEXT, descr TEXT, sx TEXT, base NUMERIC, slope NUMERIC, curve NUMERIC,
-  ad NUMERIC, wp NUMERIC, fee NUMERIC);
-INSERT INTO hs VALUES
+  ad NUMERIC, wp NUMERIC, fee NUMERIC, lo INT DEFAULT 0, hi INT DEFAULT 80);
+INSERT INTO hs (cc, pcode, descr, sx, base, slope, curve, ad, wp, fee) VALUES
   ('ENDOW20YR', '02E20', 'Endowment 20 Year', 'MF', 4.10, 0.010, 0.0004, 0, 0, 1.00),
   ('ENDOW18', '02E18', 'Endowment at 18', 'MF', 4.60, 0.250, 0.0200, 0, 0, 1.00),
   ('ENDOW65', '02E65', 'Endowment at 65', 'MF', 1.20, 0.020, 0.0012, 0, 0, 1.00),
   ('WHLIFE', '01B01', 'Whole Life up to 10,999', 'A', 0.95, 0.020, 0.0011, 0, 0, 0),
   ('WHLIFE', '01B03', 'Whole Life 11,000 and over', 'A', 0.87, 0.018, 0.0010, 0, 0, 0),
-  ('WHLIFE', '01201', 'Whole Life up to 10,999', 'A', 0.95, 0.020, 0.0011, 0, 0, 1.00),
-  ('WHLIFE', '01203', 'Whole Life 11,000 and over', 'A', 0.87, 0.018, 0.0010, 0, 0, 1.00),
+  ('WHLIFE', '01201', 'Whole Life up to 10,999', 'A', 0.95, 0.020, 0.0011, 0, 0, 0),
+  ('WHLIFE', '01203', 'Whole Life 11,000 and over', 'A', 0.87, 0.018, 0.0010, 0, 0, 0),
   ('20YRLIFE', '02Y20', '20 Year Life', 'MF', 1.10, 0.030, 0.0009, 0, 0, 1.00),
   ('DECR20', '03D20', 'Decreasing Term 20', 'MF', 0.25, 0.004, 0.0004, 0.09, 0.04, 1.00),
   ('JOINT20', '03J20', 'Joint Decreasing Term 20', 'A', 0.40, 0.006, 0.0006, 0.10, 0.05, 1.50),
@@ -111,11 +111,15 @@ INSERT INTO hs VALUES
   ('LIVBEN', '07L01', 'Living Benefits Plus', 'MF', 0.80, 0.015, 0.0012, 0, 0, 1.00),
   ('ESCOSESA', '08S01', 'Escosesa Savings Plan', 'MF', 2.00, 0.020, 0.0005, 0.90, 0.75, 0),
   ('SIDEFUND', '08F01', 'Side Fund', 'MF', 1.50, 0.015, 0.0004, 0, 0, 0);
+-- The two guaranteed issue plans share the SmallDesc 'Guaranteed Issue', which the rate lookup joins
+-- on, so each has rates only inside its own age band.
+UPDATE hs SET lo = 40, hi = 64 WHERE cc = 'GI1';
+UPDATE hs SET lo = 65, hi = 80 WHERE cc = 'GI2';
 INSERT INTO PlanRate (PlanCode, ControlCode, [Desc], Age, Gender, Smoker, BasicRate, AccDeathPrem, WaiverPrem, DIRate,
   Unit, MonthlyFactor, ServiceFee)
   SELECT pcode, cc, descr, a, g, 'A', round((base + slope * a + curve * a * a) * factor, 2), ad,
     CASE WHEN wp > 0 THEN round(wp + 0.002 * a, 2) ELSE 0 END, 0, 1000, 1, fee
-  FROM hs JOIN sexes ON instr(sx, g) > 0 JOIN ages ORDER BY hs.rowid, a, sexes.rowid;
+  FROM hs JOIN sexes ON instr(sx, g) > 0 JOIN ages ON a BETWEEN lo AND hi ORDER BY hs.rowid, a, sexes.rowid;
 
 -- Rider tables: payor benefit per 1000 by child and payor (parent) age; accelerated benefit per 1000.
 INSERT INTO PayorBenefit SELECT c.a, p.a, round(0.20 + 0.010 * (p.a - 15) + 0.004 * c.a, 2),
