@@ -14,6 +14,10 @@
 -- per product (home service plans, "<type> <rider>" cancer and heart riders).
 BEGIN;
 
+DROP TABLE IF EXISTS Menu; DROP TABLE IF EXISTS Products; DROP TABLE IF EXISTS PlanControl; DROP TABLE IF EXISTS PlanRate;
+DROP TABLE IF EXISTS FaceValues; DROP TABLE IF EXISTS CashValues; DROP TABLE IF EXISTS PayorBenefit;
+DROP TABLE IF EXISTS AcceleratedBenefit;
+
 CREATE TABLE Menu (_id INTEGER PRIMARY KEY, MenuId INT, [Desc] TEXT);
 CREATE TABLE Products (_id INTEGER PRIMARY KEY, ProdId INT, MenuId INT, [Desc] TEXT);
 CREATE TABLE PlanControl (_id INTEGER PRIMARY KEY, ControlCode TEXT, ProdId INT, [Desc] TEXT, SmallDesc TEXT,
@@ -84,11 +88,13 @@ INSERT INTO PlanControl (ControlCode, ProdId, [Desc], SmallDesc, FromAge, ToAge,
   ('ESCOSESA', 28, 'Escosesa Savings Plan', 'Escosesa', 0, 60, 'A', 'A', 'True', '2099-12-31', 'False', 500, 4000, 'N'),
   ('SIDEFUND', 28, 'Side Fund', 'Side Fund', 0, 44, 'A', 'A', 'True', '2099-12-31', 'False', 500, 2500, 'N');
 
--- Monthly rates per 1000 of face at every age 0-80: (base + slope*age + curve*age^2), female 0.88 of
--- male; 'A' plans have one row per age.  Whole life rows are looked up by PlanCode alone
--- (01B01 below 11000 face, 01B03 from 11000; Person.Premium asks for 01201/01203 for the
--- "Whole Life" plan), and Family Plan reads 01B01/01B03 for the husband and 88FAM for the wife.
--- A funeral plan's BasicRate is its whole monthly premium.  AD and WP are rider rates per 1000.
+-- Monthly rates per 1000 of face at every age 0-80 (past the issue ages too: renewals and payor ages
+-- need them): base + slope*age + curve*age^2, female 0.88 of male.  Whole life is read by PlanCode and
+-- age alone, two rows expected (PolicyWholeLife: 01B01 below 11,000 face, 01B03 from 11,000;
+-- Person.Premium on the "Whole Life" plan: 01201/01203), so it has one sex-'A' row per code and age;
+-- Family Plan reads 01B01/01B03 for the husband and 88FAM for the wife the same way.  A funeral
+-- plan's BasicRate is its whole monthly premium.  AD and WP are rider rates per 1000.  Side Fund stops
+-- at issue age 44 because its detail screen needs an age-65 cash value past policy year 20.
 CREATE TEMP TABLE hs (cc TEXT, pcode TEXT, descr TEXT, sx TEXT, base NUMERIC, slope NUMERIC, curve NUMERIC,
   ad NUMERIC, wp NUMERIC, fee NUMERIC, lo INT DEFAULT 0, hi INT DEFAULT 80);
 INSERT INTO hs (cc, pcode, descr, sx, base, slope, curve, ad, wp, fee) VALUES
