@@ -7,13 +7,13 @@ namespace System
 	public static class StreamEx
 	{
 		/// <summary>
-		/// Needs a seekable input, since Length is read first. The output is pre-sized to that
-		/// length, and it progress-logs every 499 chunks of 4 KB.
+		/// The output is pre-sized to the input's length when the input can tell it (a download
+		/// stream cannot), and it progress-logs every 499 chunks of 4 KB.
 		/// </summary>
 		public static void CopyStreamTo (this Stream input, Stream output) {
 			byte[] buffer = new byte [4096];
 			int len;
-			var total = input.Length;
+			var total = input.CanSeek ? input.Length : 0;
 			Log.Info ("renrelio", string.Format ("total input stream length = {0}", total));
 			output.SetLength (total);
 			int count = 0;

@@ -32,6 +32,7 @@ namespace System
 				stream.Close ();
 				fileStream.Close (); 
 			}
+			file.Refresh ();
 			return file;
 		}
 	}

@@ -61,3 +61,55 @@ INSERT INTO ESignPrefix VALUES ('EC', NULL);
 INSERT INTO ESignPrefix VALUES ('ED', NULL);
 INSERT INTO ESignPrefix VALUES ('EE', NULL);
 INSERT INTO ESignPrefix VALUES ('EF', NULL);
+
+-- More e-sign prefixes (40 in all), handed out once each by PDA.aspx/NextSyncCount.
+INSERT INTO ESignPrefix VALUES ('EG', NULL);
+INSERT INTO ESignPrefix VALUES ('EH', NULL);
+INSERT INTO ESignPrefix VALUES ('EI', NULL);
+INSERT INTO ESignPrefix VALUES ('EJ', NULL);
+INSERT INTO ESignPrefix VALUES ('EK', NULL);
+INSERT INTO ESignPrefix VALUES ('EL', NULL);
+INSERT INTO ESignPrefix VALUES ('EM', NULL);
+INSERT INTO ESignPrefix VALUES ('EN', NULL);
+INSERT INTO ESignPrefix VALUES ('EO', NULL);
+INSERT INTO ESignPrefix VALUES ('EP', NULL);
+INSERT INTO ESignPrefix VALUES ('EQ', NULL);
+INSERT INTO ESignPrefix VALUES ('ER', NULL);
+INSERT INTO ESignPrefix VALUES ('ES', NULL);
+INSERT INTO ESignPrefix VALUES ('ET', NULL);
+INSERT INTO ESignPrefix VALUES ('EU', NULL);
+INSERT INTO ESignPrefix VALUES ('EV', NULL);
+INSERT INTO ESignPrefix VALUES ('EW', NULL);
+INSERT INTO ESignPrefix VALUES ('EX', NULL);
+INSERT INTO ESignPrefix VALUES ('EY', NULL);
+INSERT INTO ESignPrefix VALUES ('EZ', NULL);
+INSERT INTO ESignPrefix VALUES ('FA', NULL);
+INSERT INTO ESignPrefix VALUES ('FB', NULL);
+INSERT INTO ESignPrefix VALUES ('FC', NULL);
+INSERT INTO ESignPrefix VALUES ('FD', NULL);
+INSERT INTO ESignPrefix VALUES ('FE', NULL);
+INSERT INTO ESignPrefix VALUES ('FF', NULL);
+INSERT INTO ESignPrefix VALUES ('FG', NULL);
+INSERT INTO ESignPrefix VALUES ('FH', NULL);
+INSERT INTO ESignPrefix VALUES ('FI', NULL);
+INSERT INTO ESignPrefix VALUES ('FJ', NULL);
+INSERT INTO ESignPrefix VALUES ('FK', NULL);
+INSERT INTO ESignPrefix VALUES ('FL', NULL);
+INSERT INTO ESignPrefix VALUES ('FM', NULL);
+INSERT INTO ESignPrefix VALUES ('FN', NULL);
+
+-- More of the server's own tables, never copied into an agent's download: settings (the version and
+-- file of each Installer.aspx update; ProcessOnPush 1 = pushed rows are processed at once, 0 = they
+-- wait, and HasUnproccessedTransactions answers true, until Admin.aspx/Process), the rows the devices
+-- pushed (one per table and PDAID, so a repeated push adds nothing), the pushed applications and
+-- prospects, and the application templates (filled at the first start from Data/templates/*.json).
+CREATE TABLE Setting (Name TEXT PRIMARY KEY, Value TEXT);
+CREATE TABLE PushedRow (PushedRowID INTEGER PRIMARY KEY, TableName TEXT, PDAID TEXT, AgentNumber TEXT, RowJson TEXT, PushDate TEXT, IsProcessed INT, ProcessedDate TEXT, UNIQUE (TableName, PDAID));
+CREATE TABLE PushedApplication (PushedApplicationID INTEGER PRIMARY KEY, Kind TEXT, AgentNumber TEXT, PDAID TEXT UNIQUE, EsignNumber TEXT, Name TEXT, Number TEXT, Description TEXT, CreatedAt TEXT, UpdatedAt TEXT, Json TEXT, UploadDate TEXT, IsProcessed INT, ProcessedDate TEXT);
+CREATE TABLE ApplicationTemplate (Number TEXT PRIMARY KEY, Name TEXT, Description TEXT, Json TEXT);
+
+INSERT INTO Setting VALUES ('AndroidVersion', '2.2.0.0');
+INSERT INTO Setting VALUES ('AndroidFile', 'renrelio_update.apk');
+INSERT INTO Setting VALUES ('AndroidCalcDBVersion', '1.0.0.0');
+INSERT INTO Setting VALUES ('AndroidCalcDBFile', 'calculator.db');
+INSERT INTO Setting VALUES ('ProcessOnPush', '1');
