@@ -14,7 +14,7 @@ using Android.Util;
 using Android.Views;
 using formbuilder.adapters;
 using formbuilder.Fragments;
-using formbuilder.repositories.FormProvider;
+using static formbuilder.repositories.FormProvider;
 using SyraRix;
 using SyraRix.Activities.Phone;
 using IxbeRo.Domain;

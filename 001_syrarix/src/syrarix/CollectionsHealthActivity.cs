@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
+using Android.Content.PM;
 using Android.OS;
 using Android.Widget;
 using formbuilder.repositories;

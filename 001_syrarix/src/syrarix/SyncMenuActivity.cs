@@ -504,7 +504,7 @@ namespace SyraRix
             else if (requestCode == 11 && (int)resultCode == (int)Result.Ok)
             {
                 var collectionsHealthStatus = intentData.GetIntExtra(CollectionsHealthActivity.RESULT_CODE, 0);
-                if (collectionsHealthStatus == (int) CollectionsHealthActivity.ResultCode.Success)
+                if (collectionsHealthStatus == CollectionsHealthActivity.PROCEED_WITH_SYNC)
                 {
                     Sync(SyncStrategy.Sync);
                 }

@@ -15,6 +15,10 @@ namespace System
 			return String.Format ("({0}) {1}-{2}", areaCode1, areaCode2, number);
 		}
 
+		public static bool IsNullOrEmpty (this String text) {
+			return String.IsNullOrEmpty (text);
+		}
+
 		public static String CapitalizeFirstLetter (this String text) {
 			if (String.IsNullOrEmpty (text))
 				return text;

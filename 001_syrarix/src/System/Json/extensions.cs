@@ -4,7 +4,6 @@ using Android.Util;
 using Android.Content;
 
 
-using DataAdapterNS.Adapters;
 using System.Collections.Generic;
 using Android.Content.Res;
 using Android.Widget;
@@ -12,6 +11,7 @@ using Android.Views;
 using Android.OS;
 using System.Linq;
 using System.Json;
+using SyraRix;
 
 namespace System.Json
 {

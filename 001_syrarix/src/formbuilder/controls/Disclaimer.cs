@@ -1,3 +1,4 @@
+using System;
 using Android.Util;
 using Android.Widget;
 using SyraRix.Controls;

@@ -1,11 +1,10 @@
+using System;
 using System.Collections.Generic;
 
 using Android.Content;
 using Android.Views;
 using Android.Widget;
 
-using SyraRix.Logging;
-using SyraRix.Template;
 
 namespace formbuilder.controls
 {

@@ -7,8 +7,6 @@ using System.Json;
 using System.Collections.Generic;
 using Android.Text;
 using System;
-using RenreLioService.Extension;
-using SyraRix.Logging;
 
 namespace formbuilder.controls
 {

@@ -6,7 +6,6 @@ using formbuilder.validation;
 using SyraRix.Controls;
 using System.Json;
 using SyraRix.validation;
-using SyraRix.Logging;
 using Android.Text;
 using System;
 

@@ -1,3 +1,4 @@
+using System;
 using Android.Util;
 using System.Collections.Generic;
 using System.Json;

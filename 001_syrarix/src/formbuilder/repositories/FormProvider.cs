@@ -9,6 +9,7 @@ using System.Collections.Generic;
 
 namespace formbuilder.repositories
 {
+    [ContentProvider(new[] { AUTHORITY })]
     public class FormProvider : ContentProvider
     {
         public class Constants
@@ -39,6 +40,8 @@ namespace formbuilder.repositories
             public const int STATUS_BLANK = 5;
             public const int STATUS_PROSPECT = 6;
 			public const int STATUS_PROSPECT_UPLOADED = 7;
+
+            public enum FormStatus { Draft = STATUS_IN_PROGRESS }
         }
 
         const string TABLE = "forms";

@@ -20,7 +20,7 @@ namespace formbuilder.validation
 		/// Every field is checked even after a failure, so errorDisplay is called once for each
 		/// failing field, not just the first.
 		/// </summary>
-		public ValidationResult validate(DisplayErrorDelegate errorDisplay)
+		public ValidationResult validate(DisplayErrorDelegate errorDisplay = null)
 		{
 			ValidationResult overallResult = ValidationResult.VALID;
 			foreach (var kvPair in validatedFields) {

@@ -9,7 +9,6 @@ using Android.OS;
 using SyraRix.Activities.Phone;
 using SyraRix.Bundlers;
 using SyraRix.ViewModels;
-using IxbeRo.Services;
 using SyraRix.Utils.ViewMapper;
 using IxbeRo.Domain;
 

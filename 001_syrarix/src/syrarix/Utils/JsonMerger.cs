@@ -43,8 +43,8 @@ namespace SyraRix.Utils
 
 		JsonArray Merge(JsonArray left, JsonArray right)
 		{
-			var merged = new JsonArray(left);
-			merged.AddRange(right);
+			var merged = new JsonArray((IEnumerable<JsonValue>)left);
+			merged.AddRange((IEnumerable<JsonValue>)right);
 			return merged;
 		}
 	}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SyraRix.Bundlers;
 using IxbeRo.Domain;
-using SyraRix.Utils.FreeTexts;
 using SyraRix.Utils.IntentFilters;
 using PelvoFen.Domain.NewOther;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SyraRix.Utils.FreeTexts;
 using SyraRix.Utils.IntentFilters;
 using IxbeRo.Domain;
 using PelvoFen.Domain.NewOther;
@@ -210,7 +209,7 @@ namespace SyraRix.ViewModels
                     else
                     {
                         OnValuesUpdated();
-                        OnNeedNonCashOption(new NonCashOption(mode.NonCashOptionType, null, new Money(0m)));
+                        OnNeedNonCashOption(new NonCashOption(mode.NonCashOptionType, null, new Money(0)));
                     }
                 }
             }

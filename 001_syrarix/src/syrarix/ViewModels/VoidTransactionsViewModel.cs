@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SyraRix.Bundlers;
+using SyraRix.ViewModels.Transactions;
 using IxbeRo.Domain;
 using IxbeRo.Repositories;
 using PelvoFen;

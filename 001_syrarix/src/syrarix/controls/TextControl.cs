@@ -4,7 +4,6 @@ using Android.Content;
 using Android.Util;
 
 using formbuilder.validation;
-using formbuilder.types;
 
 using SyraRix.Controls;
 using System.Json;

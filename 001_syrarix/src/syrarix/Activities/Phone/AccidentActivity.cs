@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 
 using SyraRix.Adapters;
-using PelvoFen.DataAccess;
 using PelvoFen.Domain.Calculator;
 
 namespace SyraRix.Activities.Phone

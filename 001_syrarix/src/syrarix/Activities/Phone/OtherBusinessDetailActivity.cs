@@ -18,17 +18,13 @@ using Java.IO;
 using IxbeRo.Domain;
 using SyraRix.Utils;
 using SyraRix.Utils.ViewMapper;
-using SyraRix.Utils.Bit;
 using SyraRix.ViewModels;
 using formbuilder.repositories;
 using Android.Graphics.Drawables;
-using SyraRix.Constants;
-using SyraRix.Domain;
 using BitmapFactory = Android.Graphics.BitmapFactory;
 using Uri = Android.Net.Uri;
 using SyraRix.Bundlers;
 using Html = Android.Text.Html;
-using SyraRix.Handlers;
 
 namespace SyraRix.Activities.Phone
 {
@@ -249,7 +245,7 @@ namespace SyraRix.Activities.Phone
             {
                 var intent = new Intent(this, typeof(NonCashOptionsDetailsActivity));
                 var bundler = new NonCashOptionsBundle(intent);
-                bundler.Bundle(opt);
+                bundler.Bundle(new[] { opt });
                 
                 StartActivityForResult(intent, REQUEST_NON_CASH_DETAILS);               
             };

@@ -9,6 +9,23 @@ namespace PelvoFen.Domain.Applications
 	public class FormApplication
 	{
 		/// <summary>
+		/// The status of a form in the device's forms table, as the form provider keeps it; a
+		/// pulled template is a new form, ready to be filled.
+		/// </summary>
+		public enum FormStatus
+		{
+			Pulled = 1,
+			InProgress = 2
+		}
+
+		public const int STATUS_PULLED = (int)FormStatus.Pulled;
+		public const int STATUS_IN_PROGRESS = (int)FormStatus.InProgress;
+		public const int STATUS_COMPLETED = 3;
+		public const int STATUS_PROCESSED = 4;
+		public const int STATUS_PROSPECT = 6;
+		public const int STATUS_PROSPECT_UPLOADED = 7;
+
+		/// <summary>
 		/// Gets or sets the name.
 		/// </summary>
 		/// <value>The name.</value>

@@ -10,12 +10,10 @@ using SyraRix.Adapters;
 using PelvoFen.Domain.Calculator;
 using Android.Content;
 using Android.Database;
-using PelvoFen.Domain.Calculator.RateService;
 using Android.Util;
 using System.Json;
 using PelvoFen;
 using PelvoFen.Domain;
-using PelvoFen.Service;
 
 namespace SyraRix.Activities.Phone.Calculator
 {

@@ -8,15 +8,12 @@ using Android.Widget;
 using Newtonsoft.Json.Linq;
 using SyraRix.Adapters;
 using PelvoFen;
-using formbuilder.entity;
-using formbuilder.repositories.Forms;
-using PelvoFen.data;
 using PelvoFen.Domain.Calculator;
 using System;
 using System.Collections.Generic;
 using System.Json;
 using System.Linq;
-using formbuilder.repositories.FormProvider;
+using static formbuilder.repositories.FormProvider;
 using SyraRix.Activities.Phone.Calculator;
 
 namespace SyraRix.Activities.Phone.Calculator

@@ -17,9 +17,7 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using SyraRix.Adapters;
 using PelvoFen.Domain.Calculator;
-using PelvoFen.Validations;
-using formbuilder.repositories.FormProvider;
-using Environment = formbuilder.helpers.Environment;
+using static formbuilder.repositories.FormProvider;
 
 namespace SyraRix.Activities.Phone.Calculator
 {

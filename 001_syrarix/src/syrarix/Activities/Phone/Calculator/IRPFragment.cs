@@ -9,7 +9,6 @@ using Android.OS;
 using Android.Widget;
 
 using SyraRix.Adapters;
-using SyraRix.Helpers;
 using PelvoFen;
 using PelvoFen.Domain.Calculator;
 

@@ -14,7 +14,7 @@ using Android.Util;
 using PelvoFen.Domain.Calculator;
 using IxbeRo.Domain;
 using PelvoFen;
-using formbuilder.repositories.FormProvider;
+using static formbuilder.repositories.FormProvider;
 using SyraRix.Adapters;
 using System.Json;
 

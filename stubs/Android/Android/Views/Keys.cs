@@ -1,10 +1,13 @@
-// Stand-in for Android.Views of Xamarin.Android.
+// Part of the plain stand-in of the Android framework: key codes and key events.
 namespace Android.Views
 {
     public enum Keycode
     {
+        Unknown = 0,
+        Back = 4,
         Num0 = 7, Num1 = 8, Num2 = 9, Num3 = 10, Num4 = 11, Num5 = 12, Num6 = 13, Num7 = 14, Num8 = 15, Num9 = 16,
-        Enter = 66
+        Enter = 66,
+        Del = 67
     }
 
     public enum KeyEventActions
@@ -24,9 +27,15 @@ namespace Android.Views
         public Keycode KeyCode { get; }
 
         public KeyEventActions Action { get; }
-    }
 
-    public class View : Java.Lang.Object
-    {
+        // The key a typed character comes from, or Unknown.
+        internal static Keycode ForChar(char c)
+        {
+            if (c >= '0' && c <= '9')
+                return Keycode.Num0 + (c - '0');
+            if (c == '\n')
+                return Keycode.Enter;
+            return Keycode.Unknown;
+        }
     }
 }
