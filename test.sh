@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds the solution and runs every test assembly under Mono with the xunit console runner.
 set -euo pipefail
+export LANG=en_US.UTF-8
 cd "$(dirname "$0")"
 dotnet build SyraRix.sln -nologo -v q
 packages="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')"

@@ -59,7 +59,11 @@ namespace RenreLioServer
             using (var cn = _data.Connect())
             {
                 var agent = request.Extra;
-                var valid = IsPinAccepted(cn, agent, request.Value("SecretaryPIN"));
+                // A device with no agent yet (its first start) asks with the secretary PIN alone.
+                var valid = string.IsNullOrEmpty(agent)
+                    ? Convert.ToInt64(cn.Scalar("SELECT COUNT(*) FROM AgentPin WHERE SecretaryPIN = @SecretaryPIN",
+                        Sql.P("@SecretaryPIN", request.Value("SecretaryPIN") ?? ""))) > 0
+                    : IsPinAccepted(cn, agent, request.Value("SecretaryPIN"));
                 return ServerReply.Json(valid, string.Format("agent {0}: {1}", agent, valid));
             }
         }

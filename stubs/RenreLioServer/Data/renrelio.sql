@@ -10,7 +10,7 @@ CREATE TABLE Transactions (TransactionID INTEGER PRIMARY KEY, Amount REAL, Agent
 CREATE TABLE OtherBusiness (OtherBusinessID INTEGER PRIMARY KEY, Application TEXT, PlanNumber TEXT, Amount REAL, AgentNumber TEXT, TransDate TEXT, IsNewBusiness INT, PolicyNumber TEXT, UploadDate TEXT, CurrentMonth TEXT, NonCashOptionType INT, NonCashOptionNumber TEXT, NonCashOptionAmt REAL, Premium REAL, PremMult INT, Name TEXT, PhoneNumber TEXT, UploadedFlag INT, BatchNumber TEXT, PDABatchStatus TEXT, ClosedBatchTimeStamp TEXT, CollectionType TEXT, DepositStamp TEXT, SentToMain INT, Source TEXT, PDAID TEXT);
 CREATE TABLE Audit (AuditID INTEGER PRIMARY KEY, CreationDate TEXT, Description TEXT, Type INT, AgentNumber TEXT, PDAID TEXT);
 CREATE TABLE Client (Id INTEGER PRIMARY KEY, FirstName TEXT, MiddleNameInitial TEXT, Paternal TEXT, Maternal TEXT, Telephone1 TEXT);
-CREATE TABLE Vehicle (Id INTEGER PRIMARY KEY, ClientId INT, SSN TEXT, SSNL4 TEXT, LicensePlate TEXT, LicenseExpirationMonth INT, LicenseExpirationYear INT, Maker TEXT, Model TEXT, Year INT, SalesDate TEXT, RenewalDate TEXT, VIN TEXT, RegistrationNumber TEXT, PlanCode TEXT, DebitNumber TEXT, PageId INT, PolicyAmount REAL, PaidAmount REAL, Company TEXT,
+CREATE TABLE Vehicle (Id INTEGER PRIMARY KEY, ClientId INT, SSN TEXT, SSNL4 TEXT, LicensePlate TEXT, LicenseExpirationMonth INTEGER, LicenseExpirationYear INTEGER, Maker TEXT, Model TEXT, Year INT, SalesDate TEXT, RenewalDate TEXT, VIN TEXT, RegistrationNumber TEXT, PlanCode TEXT, DebitNumber TEXT, PageId INT, PolicyAmount REAL, PaidAmount REAL, Company TEXT,
   TransferToLicensePlate TEXT, TransferToLicenseExpirationMonth INT, TransferToLicenseExpirationYear INT, PolicyID INT, Installments INT, PolicyNumber TEXT, Status TEXT);
 CREATE TABLE PolicyLoans (PolicyNumber TEXT, POName TEXT, PolicyPlan TEXT);
 CREATE TABLE NonCashTypes (NonCashTypeID INTEGER PRIMARY KEY, Description TEXT);
@@ -33,25 +33,25 @@ INSERT INTO Page VALUES (2, 102, '1234', '2026-12-01T00:00:00', '45 AVE. CENTRAL
 INSERT INTO Page VALUES (3, 103, '1234', '2026-12-01T00:00:00', '8 CALLE LUNA', '', '', 'JUANA DIAZ', 'PR', '00795', 25.0, 0, '2026-11-01T00:00:00', 11, 1);
 INSERT INTO Page VALUES (4, 201, '1201', '2026-12-01T00:00:00', '3 CALLE MAR', '', '', 'SALINAS', 'PR', '00751', 41.25, 0, '2026-09-01T00:00:00', 9, NULL);
 
-INSERT INTO Policy VALUES (1, 1, '1000101', '01201', 25.5, '2026-10-01T00:00:00', 'ANA', 'TORRES', '787-555-0101', 0, 1, 10, 10, '1234', '01201', '583-11-0101', 1, 5, 0, 10000, NULL);
-INSERT INTO Policy VALUES (2, 1, '1000102', '01203', 20.0, '2026-11-01T00:00:00', 'LUIS', 'TORRES', '787-555-0101', 0, 0, 11, 11, '1234', '01203', '583-11-0102', 0, 5, 0, 8000, NULL);
-INSERT INTO Policy VALUES (3, 1, '1000103', '02100', 15.0, '2026-11-01T00:00:00', 'ROSA', 'TORRES', '787-555-0101', 0, 0, 11, 11, '1234', '02100', '583-11-0103', 0, 5, 0, 5000, NULL);
-INSERT INTO Policy VALUES (4, 2, '1000201', '01201', 32.0, '2026-11-01T00:00:00', 'PEDRO', 'SANTIAGO', '787-555-0201', 0, 1, 11, 11, '1234', '01201', '583-11-0201', 1, 15, 0, 12000, NULL);
-INSERT INTO Policy VALUES (5, 3, '1000301', '01201', 25.0, '2026-11-01T00:00:00', 'CARMEN', 'VEGA', '787-555-0301', 1, 1, 11, 11, '1234', '01201', '583-11-0301', 1, 20, 0, 9000, NULL);
-INSERT INTO Policy VALUES (6, 4, '2000101', '01201', 41.25, '2026-09-01T00:00:00', 'JUAN', 'COLON', '787-555-0401', 0, 1, 9, 9, '1201', '01201', '583-11-0401', 1, 10, 0, 15000, NULL);
+INSERT INTO Policy VALUES (1, 1, '1000101', '01201', 25.5, '2026-10-01T00:00:00', 'ANA', 'TORRES', '7875550101', 0, 1, 10, 10, '1234', '01201', '583-11-0101', 1, 5, 0, 10000, NULL);
+INSERT INTO Policy VALUES (2, 1, '1000102', '01203', 20.0, '2026-11-01T00:00:00', 'LUIS', 'TORRES', '7875550101', 0, 0, 11, 11, '1234', '01203', '583-11-0102', 0, 5, 0, 8000, NULL);
+INSERT INTO Policy VALUES (3, 1, '1000103', '02100', 15.0, '2026-11-01T00:00:00', 'ROSA', 'TORRES', '7875550101', 0, 0, 11, 11, '1234', '02100', '583-11-0103', 0, 5, 0, 5000, NULL);
+INSERT INTO Policy VALUES (4, 2, '1000201', '01201', 32.0, '2026-11-01T00:00:00', 'PEDRO', 'SANTIAGO', '7875550201', 0, 1, 11, 11, '1234', '01201', '583-11-0201', 1, 15, 0, 12000, NULL);
+INSERT INTO Policy VALUES (5, 3, '1000301', '01201', 25.0, '2026-11-01T00:00:00', 'CARMEN', 'VEGA', '7875550301', 1, 1, 11, 11, '1234', '01201', '583-11-0301', 1, 20, 0, 9000, NULL);
+INSERT INTO Policy VALUES (6, 4, '2000101', '01201', 41.25, '2026-09-01T00:00:00', 'JUAN', 'COLON', '7875550401', 0, 1, 9, 9, '1201', '01201', '583-11-0401', 1, 10, 0, 15000, NULL);
 
 INSERT INTO Transactions (TransactionID, Amount, AgentNumber, PolicyNumber, PolicyPlan, TransactionDate, UploadDate, CollectingAgent, BatchNumber, PDABatchStatus, CurrentMonth, CurDLPMult, PagePremium, NonCashOption1Type, NonCashOption1Number, NonCashOption1Amt, CollectionType, SentToMain, Source)
   VALUES (1, 12.0, '1234', '1000201', '01201', '2026-12-02T10:15:00', '2026-12-02T18:00:00', '1234', '0215', 'P', '2026-12-01T00:00:00', 11, 32.0, 1, '5521', 12.0, 'PRM', 1, 'PDA');
 
 INSERT INTO OtherBusiness (OtherBusinessID, Application, PlanNumber, Amount, AgentNumber, TransDate, IsNewBusiness, PolicyNumber, UploadDate, CurrentMonth, NonCashOptionType, NonCashOptionNumber, NonCashOptionAmt, Premium, PremMult, Name, PhoneNumber, UploadedFlag, BatchNumber, PDABatchStatus, CollectionType, SentToMain, Source)
-  VALUES (1, 'A-5501', '01201', 30.0, '1234', '2026-12-03T11:00:00', 1, '', '2026-12-03T18:00:00', '2026-12-01T00:00:00', 0, '', 0, 30.0, 1, 'ELENA CRUZ', '787-555-0501', 1, '0011', 'P', 'PRN', 1, 'PDA');
+  VALUES (1, 'A-5501', '01201', 30.0, '1234', '2026-12-03T11:00:00', 1, '', '2026-12-03T18:00:00', '2026-12-01T00:00:00', NULL, NULL, NULL, 30.0, 1, 'ELENA CRUZ', '7875550501', 1, '0011', 'P', 'PRN', 1, 'PDA');
 INSERT INTO OtherBusiness (OtherBusinessID, Application, PlanNumber, Amount, AgentNumber, TransDate, IsNewBusiness, PolicyNumber, UploadDate, CurrentMonth, NonCashOptionType, NonCashOptionNumber, NonCashOptionAmt, Premium, PremMult, Name, PhoneNumber, UploadedFlag, BatchNumber, PDABatchStatus, CollectionType, SentToMain, Source)
-  VALUES (2, '', '', 45.0, '1234', '2026-12-04T09:30:00', 0, '7000301', '2026-12-04T18:00:00', '2026-12-01T00:00:00', 0, '', 0, 45.0, 1, 'PABLO RIOS', '787-555-0601', 1, '0012', 'P', 'SRO-P', 1, 'PDA');
+  VALUES (2, '', '', 45.0, '1234', '2026-12-04T09:30:00', 0, '7000301', '2026-12-04T18:00:00', '2026-12-01T00:00:00', NULL, NULL, NULL, 45.0, 1, 'PABLO RIOS', '7875550601', 1, '0012', 'P', 'SRO-P', 1, 'PDA');
 
 INSERT INTO PolicyLoans VALUES ('3000101', 'ISABEL MORALES', '05100');
 
-INSERT INTO Client VALUES (1, 'PABLO', 'A', 'RIOS', 'LOPEZ', '787-555-0601');
-INSERT INTO Client VALUES (2, 'SONIA', '', 'MENDEZ', 'DIAZ', '787-555-0602');
+INSERT INTO Client VALUES (1, 'PABLO', 'A', 'RIOS', 'LOPEZ', '7875550601');
+INSERT INTO Client VALUES (2, 'SONIA', '', 'MENDEZ', 'DIAZ', '7875550602');
 INSERT INTO Vehicle VALUES (1, 1, '583-22-0301', '0301', 'HXK-301', 6, 2027, 'TOYOTA', 'COROLLA', 2021, '2021-05-10T00:00:00', '2027-06-01T00:00:00', '2T1BURHE0MC000301', 'R-300301', 'SRO01', '1234', 1, 540.0, 45.0, 'AUTO SEGURO', '', 0, 0, 0, 12, '7000301', 'A');
 INSERT INTO Vehicle VALUES (2, 2, '583-22-0302', '0302', 'JMT-702', 2, 2027, 'HONDA', 'CIVIC', 2019, '2019-02-01T00:00:00', '2027-03-01T00:00:00', '2HGFC2F50KH000702', 'R-300702', 'SRO01', '1234', 2, 480.0, 0, 'AUTO SEGURO', '', 0, 0, 0, 12, '7000302', 'A');
 

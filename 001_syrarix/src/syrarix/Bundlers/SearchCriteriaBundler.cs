@@ -31,7 +31,7 @@ namespace SyraRix.Bundlers
             _intent.PutExtra("Phone", options.Telephone);
             // The For value is stored as a bool, where true means Agent. Every other value reads
             // back as Collector.
-            _intent.PutExtra("ResultType", options.For == SearchFor.Agent);
+            _intent.PutExtra("ResultType", options.For == SearchFor.Page);
             _intent.PutExtra("UsePayDates", options.UsePayDates);
             _intent.PutExtra("MinPayDay", (int)options.MinPayDay);
             _intent.PutExtra("MaxPayDay", (int)options.MaxPayDay);
@@ -65,7 +65,7 @@ namespace SyraRix.Bundlers
             sc.PageNumber = pageN != int.MinValue ? pageN : (int?)null;
             sc.LastIssueOnly = lastIssue;
             sc.ReversalsOnly = reversalOnly;
-            sc.For = forResult ? SearchFor.Agent : SearchFor.Collector;
+            sc.For = forResult ? SearchFor.Page : SearchFor.Policy;
             sc.PaidStatus = PaidStatus.GetStatusFromString(paidStatus);
             sc.StatusChosen = PolicyStatus.GetPolicyStatus(policyStatus);
             sc.UsePayDates = usePayDates;

@@ -77,9 +77,9 @@ namespace SyraRix.ViewModels
                 .Aggregate(new Money(0), (Money runningTotal, Money nextAmount) => runningTotal.Add(nextAmount)));
 
             Money nonCashTotal = new Money(0);
-            // For agent searches the second total sums TotalCollection; for policy searches it
+            // For page searches the second total sums TotalCollection; for policy searches it
             // sums Amount. For example, amounts of 10 and 15 give 25.
-            if (_criteria.For == SearchFor.Agent)
+            if (_criteria.For == SearchFor.Page)
             {
                 nonCashTotal = nonCashTotal.Add(_results
                     .Select(r => r.TotalCollection)

@@ -37,8 +37,6 @@ namespace IxbeRo.Domain
 	public enum SearchFor
 	{
 		Page,
-		Policy,
-		Agent = Page,
-		Collector = Policy
+		Policy
 	}
 }
