@@ -9,7 +9,9 @@ runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 passed=0; failed=0; status=0
 for dll in tests/*/bin/Debug/net48/*.Tests.dll; do
   out="$(mktemp)"
-  mono "$runner" "$dll" -noshadow | tee "$out" || status=1
+  home="$(mktemp -d)"   # the device's data folder for the app's tests
+  HOME="$home" mono "$runner" "$dll" -noshadow | tee "$out" || status=1
+  rm -rf "$home"
   summary="$(grep -Eo 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+' "$out" | tail -1)"
   read -r total errors fails skipped <<<"$(echo "$summary" | grep -Eo '[0-9]+' | tr '\n' ' ')"
   passed=$((passed + total - errors - fails - skipped)); failed=$((failed + errors + fails))

@@ -40,6 +40,11 @@ namespace RenreLioServer
             _loop.Start();
         }
 
+        public void Stop()
+        {
+            _listener.Close();
+        }
+
         private void Listen()
         {
             while (true)

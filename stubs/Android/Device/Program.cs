@@ -30,9 +30,15 @@ namespace Device
             }
 
             Android.App.Device.Configure(typeof(SyraRix.SyraRixlication).Assembly, appFolder, width, height);
-            Run(() => Android.App.Device.Start());
             Console.WriteLine(Usage);
-            Print(Console.Out);
+            // Each screen of the start is shown as it comes up.
+            string shown = null;
+            Action<Activity> show = activity => Console.Write(shown = Screen());
+            Android.App.Device.ActivityShown += show;
+            Run(() => Android.App.Device.Start());
+            Android.App.Device.ActivityShown -= show;
+            if (Screen() != shown)
+                Print(Console.Out);
 
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -141,7 +147,19 @@ namespace Device
             return Enumerable.Range(0, group.ChildCount).Select(group.GetChildAt).ToList();
         }
 
+        static string Screen()
+        {
+            var text = new StringWriter();
+            Print(text, false);
+            return text.ToString();
+        }
+
         public static void Print(TextWriter output)
+        {
+            Print(output, true);
+        }
+
+        static void Print(TextWriter output, bool withToasts)
         {
             var activity = Android.App.Device.CurrentActivity;
             if (activity == null)
@@ -156,8 +174,9 @@ namespace Device
                 output.WriteLine("-- dialog" + (string.IsNullOrEmpty(dialog.Title) ? "" : " \"" + dialog.Title + "\""));
                 PrintTree(output, dialog.Window.DecorView);
             }
-            foreach (var toast in Android.App.Device.TakeToasts())
-                output.WriteLine("toast: " + toast);
+            if (withToasts)
+                foreach (var toast in Android.App.Device.TakeToasts())
+                    output.WriteLine("toast: " + toast);
         }
 
         static void PrintTree(TextWriter output, View root)

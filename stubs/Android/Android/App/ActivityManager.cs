@@ -63,6 +63,7 @@ namespace Android.App
             activity.PerformResume();
             if (previous != null && !previous.IsFinishing && previous.State == ActivityState.Paused)
                 previous.PerformStop();
+            Device.OnActivityShown(activity);
         }
 
         public static void FinishStartedBy(Activity caller, int requestCode)

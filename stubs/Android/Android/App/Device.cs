@@ -248,6 +248,11 @@ namespace Android.App
 
         public static Activity CurrentActivity => ActivityManager.Top;
 
+        // Raised when a newly started activity has come to the front.
+        public static event Action<Activity> ActivityShown;
+
+        internal static void OnActivityShown(Activity activity) => ActivityShown?.Invoke(activity);
+
         // The back stack, bottom first.
         public static IReadOnlyList<Activity> Activities => ActivityManager.Stack;
 

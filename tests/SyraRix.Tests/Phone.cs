@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Android.App;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SyraRix.Tests
+{
+    /// <summary>
+    /// The app started on the device in-process, driven with the device's commands. The device's
+    /// data folder is this process's Personal folder, emptied for each new phone unless kept.
+    /// </summary>
+    public sealed class Phone : IDisposable
+    {
+        public static readonly string Home = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        static readonly string AppFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../001_syrarix"));
+
+        public Phone(bool keepData = false, int screenWidth = 480)
+        {
+            if (!keepData)
+                foreach (var entry in new DirectoryInfo(Home).GetFileSystemInfos())
+                    if (entry is DirectoryInfo folder) folder.Delete(true); else entry.Delete();
+            Android.App.Device.Configure(typeof(SyraRixlication).Assembly, AppFolder, screenWidth, 800);
+            Android.App.Device.Start();
+        }
+
+        /// <summary>Runs one device command and answers the screen it leaves, toasts included.</summary>
+        public string Do(string command)
+        {
+            global::Device.Program.Execute(command);
+            return Screen;
+        }
+
+        public string Screen
+        {
+            get
+            {
+                var text = new StringWriter();
+                global::Device.Program.Print(text);
+                return text.ToString();
+            }
+        }
+
+        public string Top => Android.App.Device.CurrentActivity?.GetType().Name;
+
+        public void Dispose()
+        {
+            Android.App.Device.Shutdown();
+            Mono.Data.Sqlite.SqliteConnection.ClearAllPools();
+        }
+    }
+
+    /// <summary>The server stand-in on 127.0.0.1 with fresh data, as the README's start runs it.</summary>
+    public sealed class CompanyServer : IDisposable
+    {
+        readonly RenreLioServer.Server _server;
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
+        public readonly string Address;
+
+        public CompanyServer()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Address = "127.0.0.1:" + port;
+            var data = RenreLioServer.ServerData.Open(Folder, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"));
+            _server = new RenreLioServer.Server("http://" + Address + "/RenreLioServ/", data);
+            _server.Start();
+        }
+
+        public void Dispose()
+        {
+            _server.Stop();
+        }
+    }
+}
