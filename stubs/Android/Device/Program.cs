@@ -233,6 +233,8 @@ namespace Device
                     return name + " \"" + edit.Text + "\"" + (edit.Text.Length == 0 && !string.IsNullOrEmpty(edit.Hint) ? " (hint \"" + edit.Hint + "\")" : "") + state;
                 case TextView text:
                     return id == null && string.IsNullOrWhiteSpace(text.Text) ? null : name + " \"" + text.Text + "\"" + state;
+                case DatePicker picker:
+                    return name + " \"" + picker.DateTime.ToString("yyyy-MM-dd") + "\"" + state;
                 case ImageView image:
                     return id == null ? null : name + state;
                 case ViewGroup group:
