@@ -109,10 +109,10 @@ namespace SyraRix.Activities.Phone
                             // before pricing, because Premium is called on this person and the
                             // plan context travels with it.
                             selectedInsured = person;
+                            selectedInsured.InsuredsList = insuredList;
                             selectedInsured.MenuDescSelected = menuDescSelected;
                             selectedInsured.ProductDescSelected = PRODUCT_DESC;
                             selectedInsured.PlanControlDescSelected = PRODUCT_DESC;
-                            selectedInsured.InsuredsList = insuredList;
                             ((CalculatorInsuredListAdapter)spInsuredType.Adapter).NotifyDataSetChanged();
 
                             break;
