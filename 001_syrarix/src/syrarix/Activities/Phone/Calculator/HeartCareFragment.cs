@@ -339,15 +339,19 @@ namespace SyraRix.Activities.Phone.Calculator
                     selectedPlan = new Rider(planTypeDescription, planCodePrefix, 1);
             }
 
-            selectedInsured.addCancerRider (selectedPlan);
-            // Each rider gets a matching endorsement carrying the same face amount, premium and
-            // plan code. The form builder sends these as the endorsement list.
-            selectedInsured.addCancerEndorsement(new Endorsement.Builder(EndorsementType.BasicPlan)
-                                                                .WithFaceAmount(selectedPlan.FaceValue)
-                                                                .WithPremium(selectedPlan.Premium)
-                                                                .WithCancerType(planTypeDescription.ToUpper())
-                                                                .withPlanCode(selectedPlan.PlanCode)
-                                                                .Build());
+            // Past 70 there is no basic plan, and the premium then shows as INVALID.
+            if (selectedPlan != null)
+            {
+                selectedInsured.addCancerRider (selectedPlan);
+                // Each rider gets a matching endorsement carrying the same face amount, premium and
+                // plan code. The form builder sends these as the endorsement list.
+                selectedInsured.addCancerEndorsement(new Endorsement.Builder(EndorsementType.BasicPlan)
+                                                                    .WithFaceAmount(selectedPlan.FaceValue)
+                                                                    .WithPremium(selectedPlan.Premium)
+                                                                    .WithCancerType(planTypeDescription.ToUpper())
+                                                                    .withPlanCode(selectedPlan.PlanCode)
+                                                                    .Build());
+            }
 
             if (chkIC.Checked)
             {
