@@ -563,6 +563,7 @@ namespace SyraRix.Activities.Phone
 						decimal faceVal = selectedIns1.FaceValue(premium);
 
                         txtHSFaceLeft1.Text = Math.Round(faceVal, 2).ToString();
+                        selectedIns1.GetPlan.Prem = premium - selectedIns1.GetPlan.ServiceFee;
 
 						selectedIns1.computeEstimatePremAndFace(premium, ref estimatePremLeft2, ref estimateFaceLeft2, ref estimatePremLeft3, ref estimateFaceLeft3);
 
@@ -624,6 +625,7 @@ namespace SyraRix.Activities.Phone
 						decimal faceVal = selectedIns2.FaceValue(premium);
 
                         txtHSFaceRight1.Text = Math.Round(faceVal, 2).ToString();
+                        selectedIns2.GetPlan.Prem = premium - selectedIns2.GetPlan.ServiceFee;
 
 						selectedIns2.computeEstimatePremAndFace(premium, ref estimatePremLeft2, ref estimateFaceLeft2, ref estimatePremLeft3, ref estimateFaceLeft3);
 

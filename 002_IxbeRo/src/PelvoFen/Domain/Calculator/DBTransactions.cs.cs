@@ -448,7 +448,7 @@ namespace PelvoFen.Domain.Calculator
                 if (insured.PlanControlDescSelected.ToUpper().Equals("WHOLE LIFE") && insured.FaceValueSelected > 10000)
                 {
                     strQuery.AppendFormat(" And pr.{0} = '{1}' ", 
-                                            PlanRateTable.Columns.ControlCode.Name, 
+                                            PlanRateTable.Columns.PlanCode.Name, 
                                             "01203");
                 }
 
