@@ -448,7 +448,7 @@ namespace PelvoFen.Domain.Calculator
         private decimal calcRateDelegate(decimal face)
         {
             // Premium for an arbitrary face, used by the face search and by the min/max premium.
-            // It includes the service fee and, when selected, the AD and WP riders. Example: face
+            // It includes the service fee and, when selected, the AD, WP and DI riders. Example: face
             // 50,000 at unit 1000 and rate 4.20 gives 210.00 plus the fee.
             decimal result = face / Unit * Rate + ServiceFee;
             if (AccDeathRider)
@@ -456,6 +456,9 @@ namespace PelvoFen.Domain.Calculator
 
             if (WaiverPremium)
                 result += waiverPremiumCalc(face, waiverRate);
+
+            if (DisabilityIncome)
+                result += disabilityIncomeCalc(face);
 
             return result;
         }
@@ -562,10 +565,10 @@ namespace PelvoFen.Domain.Calculator
                     }
 
                     decimal renewalBasPremium = calcRate(renewalBasicRate);
-                    // On a rider's end date its premium is 0, which FormatRenewalString prints as
-                    // a blank column.
+                    // On a rider's end date its premium is 0 (and after it for WP), which
+                    // FormatRenewalString prints as a blank column.
                     decimal renewalADPremium = AccDeathRider && _maxRenewalDateAD != TenYearPolicyRenewalDates[i].Date ? accDeathCalc(FaceValue, accDeathRate) : 0;
-                    decimal renewalWPPremium = WaiverPremium && _maxRenewalDateWP != TenYearPolicyRenewalDates[i].Date ? waiverPremiumCalc(FaceValue, waiverPremRate) : 0;
+                    decimal renewalWPPremium = WaiverPremium && _maxRenewalDateWP > TenYearPolicyRenewalDates[i].Date ? waiverPremiumCalc(FaceValue, waiverPremRate) : 0;
 
                     details += FormatRenewalString(TenYearPolicyRenewalDates[i].Date, renewalPerson.Age, renewalBasPremium, renewalADPremium, renewalWPPremium);
 

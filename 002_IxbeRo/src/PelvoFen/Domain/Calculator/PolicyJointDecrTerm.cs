@@ -194,8 +194,8 @@ namespace PelvoFen.Domain.Calculator
         public decimal calcFace(decimal premium)
         {
             // The face for a premium is found by searching between MinFace and MaxFace with
-            // calcRateDelegate. The premium here includes the service fee and the AD and WP
-            // riders, but not DI.
+            // calcRateDelegate. The premium here includes the service fee and the AD, WP and DI
+            // riders.
             return deepCalcFace(MinFace, MaxFace, premium, this.calcRateDelegate);
         }
 
@@ -203,8 +203,8 @@ namespace PelvoFen.Domain.Calculator
         {
             decimal rate;
 
-            // Example: 50,000 face at a rate of 3.10 is 155.00, plus the service fee, plus the AD
-            // and WP rider costs when those riders are selected.
+            // Example: 50,000 face at a rate of 3.10 is 155.00, plus the service fee, plus the AD,
+            // WP and DI rider costs when those riders are selected.
             rate = ((decimal)face / 1000) * Rate;
             rate = rate + this.ServiceFee;
             if (AccDeathRider)
@@ -214,6 +214,10 @@ namespace PelvoFen.Domain.Calculator
             if (WaiverPremium)
             {
                 rate = rate + waiverPremiumCalc(face, waiverRate);
+            }
+            if (DisabilityIncome)
+            {
+                rate = rate + disabilityIncomeCalc(face);
             }
             return rate;
         }
