@@ -43,6 +43,8 @@ namespace RenreLioServer
         public void Stop()
         {
             _listener.Close();
+            // Mono's listener does not wake a waiting GetContext on Close; the loop is ended here.
+            _loop.Abort();
         }
 
         private void Listen()
