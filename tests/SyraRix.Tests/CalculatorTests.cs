@@ -206,5 +206,20 @@ namespace SyraRix.Tests
                 Assert.Contains("detailTotalPremLeft TextView \"32.00\"", phone.Do("tap txtHSLeftDetail"));
             }
         }
+
+        [Fact]
+        public void TheHomeServiceScreenQuotesTheInsuredChosen()
+        {
+            using (var phone = Calculator(tablet: false))
+            {
+                phone.Do("tap chkSpouse");
+                phone.Do("pick spPlans Home Service");
+                phone.Do("pick spHSInsurerRight 1");
+                phone.Do("tap txtHSProd2");
+                phone.Do("pick dialog Term Life");
+
+                Assert.Contains("txtHSPrem4 TextView \"4.20\"", phone.Do("pick dialog Decreasing Term 20"));
+            }
+        }
     }
 }

@@ -219,12 +219,9 @@ namespace SyraRix.Activities.Phone
                     {
 				   	    if(insured.ToString().Equals(item))
 						{
-							// The Person is created on the first selection only; later selections
-							// update the same instance.
-							if(selectedIns1 == null)
-							{
-                                selectedIns1 = new Person(insured.GenderString, insured.Smoker, insured.DateOfBirth, insured.InsuredType);
-							}
+							// The Person is made anew on each selection, so the quote is for the
+							// insured chosen.
+                            selectedIns1 = new Person(insured.GenderString, insured.Smoker, insured.DateOfBirth, insured.InsuredType);
 
                             selectedIns1.MenuDescSelected = menuDescSelected;
                             selectedIns1.ProductDescSelected = "";
@@ -245,10 +242,7 @@ namespace SyraRix.Activities.Phone
                     {
                         if (insured.ToString().Equals(item))
                         {
-                            if (selectedIns2 == null)
-                            {
-                                selectedIns2 = new Person(insured.GenderString, insured.Smoker, insured.DateOfBirth, insured.InsuredType);
-                            }
+                            selectedIns2 = new Person(insured.GenderString, insured.Smoker, insured.DateOfBirth, insured.InsuredType);
 
                             selectedIns2.MenuDescSelected = menuDescSelected;
                             selectedIns2.ProductDescSelected = "";
