@@ -175,8 +175,12 @@ namespace Device
                 PrintTree(output, dialog.Window.DecorView);
             }
             if (withToasts)
+            {
                 foreach (var toast in Android.App.Device.TakeToasts())
                     output.WriteLine("toast: " + toast);
+                foreach (var intent in Android.App.Device.TakeExternalIntents())
+                    output.WriteLine("intent: " + intent);
+            }
         }
 
         static void PrintTree(TextWriter output, View root)
