@@ -24,7 +24,8 @@ namespace IxbeRo.Sync
 			var serverVersion = svc.Version ();
 			logger.Info (string.Format("server app version {0} Vs app version {1}", serverVersion, currentVersion));
             localFilePath = new FileInfo(localFilePath.FullName);
-            bool needToDownload = currentVersion == null || serverVersion > currentVersion;
+            // The server's version has all four parts; a part missing from the app's version name counts as 0.
+            bool needToDownload = currentVersion == null || serverVersion > new Version(currentVersion.Major, currentVersion.Minor, Math.Max(0, currentVersion.Build), Math.Max(0, currentVersion.Revision));
             logger.Info(string.Format("bool needToDownload = {0}", needToDownload));
 			if(needToDownload) {				
 				var downloadFile = new FileInfo(localFilePath.FullName + 
