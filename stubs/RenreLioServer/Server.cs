@@ -40,9 +40,14 @@ namespace RenreLioServer
             _loop.Start();
         }
 
+        /// <summary>
+        /// Stop ends IsListening, which Close alone leaves true under Mono, so the loop ends too.
+        /// </summary>
         public void Stop()
         {
+            _listener.Stop();
             _listener.Close();
+            _loop.Join();
         }
 
         private void Listen()
