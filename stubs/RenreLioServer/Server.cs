@@ -40,10 +40,14 @@ namespace RenreLioServer
             _loop.Start();
         }
 
+        /// <summary>
+        /// Stop ends IsListening, which Close alone leaves true under Mono, and the loop, which
+        /// Mono does not wake from a waiting GetContext.
+        /// </summary>
         public void Stop()
         {
+            _listener.Stop();
             _listener.Close();
-            // Mono's listener does not wake a waiting GetContext on Close; the loop is ended here.
             _loop.Abort();
         }
 
