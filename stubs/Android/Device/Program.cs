@@ -109,6 +109,10 @@ namespace Device
         static View Find(string idOrText)
         {
             var view = Android.App.Device.FindView(idOrText);
+            // "ID N" names the Nth (from 0) view of that id, as the rows of a list repeat their ids.
+            var space = idOrText.LastIndexOf(' ');
+            if (view == null && space > 0 && int.TryParse(idOrText.Substring(space + 1), out int n))
+                view = Android.App.Device.ShownViews(Android.App.Device.ScreenRoot).Where(v => Android.App.Device.IdName(v.Id) == idOrText.Substring(0, space)).ElementAtOrDefault(n);
             if (view == null)
                 throw new ArgumentException("nothing on the screen is called " + idOrText);
             return view;
@@ -193,7 +197,7 @@ namespace Device
                 {
                     var rows = Rows(view);
                     for (int i = 0; i < rows.Count; i++)
-                        output.WriteLine("    " + i + ": " + Android.App.Device.TextOf(rows[i]) + Checked(rows[i]));
+                        output.WriteLine("    " + i + ": " + Android.App.Device.TextOf(rows[i]) + Checked(Android.App.Device.ShownViews(rows[i]).FirstOrDefault(v => v is CompoundButton || v is ICheckable) ?? rows[i]));
                 }
             }
         }
