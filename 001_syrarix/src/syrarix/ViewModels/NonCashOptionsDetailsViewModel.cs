@@ -104,7 +104,7 @@ namespace SyraRix.ViewModels
                 {
                     validationErrors.Add(error + ": Invalid amount: " + opt.Amount);
                 }
-                else if (opt.Option.Amount.Amount < 0)
+                else if (opt.Option.Amount.Amount <= 0)
                 {
                     validationErrors.Add(error
                         + ": Invalid amount (must be greater than zero): "

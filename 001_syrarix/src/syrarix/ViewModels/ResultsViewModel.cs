@@ -73,7 +73,7 @@ namespace SyraRix.ViewModels
         {
             Money totalTotal = new Money(0);
             totalTotal = totalTotal.Add(_results
-                .Select(r => r.Premium)
+                .Select(r => _criteria.For == SearchFor.Page ? r.TotalPremium : r.Premium)
                 .Aggregate(new Money(0), (Money runningTotal, Money nextAmount) => runningTotal.Add(nextAmount)));
 
             Money nonCashTotal = new Money(0);

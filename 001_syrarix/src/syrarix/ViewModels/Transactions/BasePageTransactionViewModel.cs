@@ -93,10 +93,12 @@ namespace SyraRix.ViewModels.Transactions
         public abstract Money NonCashTotal { get; }
 
         /// <summary>
-        /// Never assigned here, so it stays false; subclasses check Model.HasNonCashOptions
-        /// instead.
+        /// Whether the payment carries any non cash option
         /// </summary>
-        public bool HasNonCashOptions { get; private set; }
+        public bool HasNonCashOptions
+        {
+            get { return NonCashOption1 != null || NonCashOption2 != null || NonCashOption3 != null; }
+        }
 
         public int TransactionId
         {
