@@ -592,9 +592,9 @@ namespace IxbeRo.Repositories
             var conn = connection ?? Connection;
 
             // The transaction is started, committed, rolled back and ended here only when the
-            // caller passes this repository's own Connection; with any other connection, or none,
-            // the caller owns it and an exception is rethrown instead of rolled back.
-            bool voidSuccess = System.Object.ReferenceEquals (connection, Connection);
+            // caller passes no connection; with one, the caller owns it and an exception is
+            // rethrown instead of rolled back.
+            bool voidSuccess = connection == null;
 
             if (voidSuccess)
                 conn.StartTransaction();

@@ -287,7 +287,7 @@ namespace IxbeRo.Repositories
             // The method owns the transaction only when it falls back to its own connection. If a
             // caller passes a connection, the caller commits or rolls back, and exceptions are
             // rethrown instead of swallowed.
-            bool ownConnection = (conn == Connection); 
+            bool ownConnection = (connection == null);
 
             if (ownConnection)
                 conn.StartTransaction();
