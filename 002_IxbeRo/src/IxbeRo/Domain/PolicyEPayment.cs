@@ -22,7 +22,7 @@ namespace IxbeRo.Domain {
         public float TotalPayment {
             get {
                 if(PaymentData != null) 
-                    return PaymentData.Sum(pd => pd.Amt * (pd.Months == 12 ? 11.11F : pd.Months));
+                    return PaymentData.Sum(pd => pd.Prem * (pd.Months == 12 ? 11.11F : pd.Months));
 
                 return 0;
             }
@@ -57,9 +57,8 @@ namespace IxbeRo.Domain {
             Policy = string.Format("{0};{1}", policyNumber, policyPlan);
             Months = months;
             Prem = premium;
-            // Here a zero month count is priced at 11.11 premiums, not twelve months, so Amt does
-            // not follow the rule used by TotalPayment.
-            this.Amt = premium * (Months == 0 ? 11.11F : Months); 
+            // Twelve months are priced at 11.11 premiums, the rule used by TotalPayment.
+            this.Amt = premium * (Months == 12 ? 11.11F : Months); 
             CurrentMonth = incomingCurrentMonth;
             AgentNumber = agent;
         }
