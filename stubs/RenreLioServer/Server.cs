@@ -42,6 +42,8 @@ namespace RenreLioServer
 
         public void Stop()
         {
+            // Mono's listener still says it is listening after a bare Close, and the loop would spin.
+            _listener.Stop();
             _listener.Close();
         }
 

@@ -229,9 +229,30 @@ namespace Android.App
                     continue;
                 var action = TakeNext(true);
                 if (action == null)
-                    return;
+                {
+                    if (QuietFor(25))
+                        return;
+                    continue;
+                }
                 action();
             }
+        }
+
+        // Work the app has just handed to the pool may not have started yet on a busy machine: the
+        // app is idle once no background work runs and nothing is posted for a short while.
+        private static bool QuietFor(int milliseconds)
+        {
+            var until = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            while (DateTime.UtcNow < until)
+            {
+                Thread.Sleep(1);
+                if (BackgroundBusy())
+                    return false;
+                lock (_lock)
+                    if (_queue.Count > 0)
+                        return false;
+            }
+            return true;
         }
 
         private static bool BackgroundBusy()
