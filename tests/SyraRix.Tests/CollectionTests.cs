@@ -100,6 +100,21 @@ namespace SyraRix.Tests
         }
 
         [Fact]
+        public void WhatMatchesThePagePremiumIsCollectedWithoutAsking()
+        {
+            using (var server = new CompanyServer())
+            using (var phone = AgentOnPage101(server))
+            {
+                foreach (var command in new[] { "tap regular_collection_pay_entire_premium", "tap ChkPolicySel 0", "tap policy_collection_done",
+                    "tap ChkPolicySel 1", "tap policy_collection_done", "tap ChkPolicySel 2", "tap policy_collection_done" })
+                    phone.Do(command);
+
+                Assert.Contains("saved. Collected $60.50", phone.Do("tap Collect"));
+                Assert.Equal(0, Int("SELECT count(*) FROM OtherBusiness WHERE UploadDate IS NULL"));
+            }
+        }
+
+        [Fact]
         public void NonCashOptionsNeedAPositiveAmountAndANumber()
         {
             using (var server = new CompanyServer())
