@@ -63,7 +63,7 @@ namespace IxbeRo.Tests
 
                 Assert.Equal(2, results.Count);
                 Assert.Contains(results, r => r.page == 102);
-                Assert.Contains(results, r => r.policyAppNumber == "A-5501");
+                Assert.Contains(results, r => r.policyAppNumber == "A5501");
             }
         }
 

@@ -36,6 +36,7 @@ namespace Android
             public const int Button2 = 0x0102001a;
             public const int Button3 = 0x0102001b;
             public const int Content = 0x01020002;
+            public const int DatePicker = 0x01020030;
             public const int Empty = 0x01020004;
             public const int Home = 0x0102002c;
             public const int List = 0x0102000a;

@@ -235,6 +235,8 @@ namespace Device
                     return id == null && string.IsNullOrWhiteSpace(text.Text) ? null : name + " \"" + text.Text + "\"" + state;
                 case ImageView image:
                     return id == null ? null : name + state;
+                case DatePicker picker:
+                    return name + " " + picker.DateTime.ToString("yyyy-MM-dd") + state;
                 case ViewGroup group:
                     return null;
                 default:

@@ -9,7 +9,8 @@ CREATE TABLE Transactions (TransactionID INTEGER PRIMARY KEY, Amount REAL, Agent
   Reason TEXT, CollectionType TEXT, DepositStamp TEXT, SentToMain INT, Source TEXT, PDAID TEXT);
 CREATE TABLE OtherBusiness (OtherBusinessID INTEGER PRIMARY KEY, Application TEXT, PlanNumber TEXT, Amount REAL, AgentNumber TEXT, TransDate TEXT, IsNewBusiness INT, PolicyNumber TEXT, UploadDate TEXT, CurrentMonth TEXT, NonCashOptionType INT, NonCashOptionNumber TEXT, NonCashOptionAmt REAL, Premium REAL, PremMult INT, Name TEXT, PhoneNumber TEXT, UploadedFlag INT, BatchNumber TEXT, PDABatchStatus TEXT, ClosedBatchTimeStamp TEXT, CollectionType TEXT, DepositStamp TEXT, SentToMain INT, Source TEXT, PDAID TEXT);
 CREATE TABLE Audit (AuditID INTEGER PRIMARY KEY, CreationDate TEXT, Description TEXT, Type INT, AgentNumber TEXT, PDAID TEXT);
-CREATE TABLE Client (Id INTEGER PRIMARY KEY, FirstName TEXT, MiddleNameInitial TEXT, Paternal TEXT, Maternal TEXT, Telephone1 TEXT);
+CREATE TABLE Client (Id INTEGER PRIMARY KEY, FirstName TEXT, MiddleNameInitial TEXT, Paternal TEXT, Maternal TEXT, Telephone1 TEXT,
+  PostalAddress1 TEXT, PostalAddress2 TEXT, PostalCity TEXT, PostalState TEXT, PostalZip TEXT, PhysicalAddress1 TEXT, PhysicalAddress2 TEXT, PhysicalCity TEXT, PhysicalState TEXT, PhysicalZip TEXT, Telephone2 TEXT, Email TEXT);
 CREATE TABLE Vehicle (Id INTEGER PRIMARY KEY, ClientId INT, SSN TEXT, SSNL4 TEXT, LicensePlate TEXT, LicenseExpirationMonth INTEGER, LicenseExpirationYear INTEGER, Maker TEXT, Model TEXT, Year INT, SalesDate TEXT, RenewalDate TEXT, VIN TEXT, RegistrationNumber TEXT, PlanCode TEXT, DebitNumber TEXT, PageId INT, PolicyAmount REAL, PaidAmount REAL, Company TEXT,
   TransferToLicensePlate TEXT, TransferToLicenseExpirationMonth INT, TransferToLicenseExpirationYear INT, PolicyID INT, Installments INT, PolicyNumber TEXT, Status TEXT);
 CREATE TABLE PolicyLoans (PolicyNumber TEXT, POName TEXT, PolicyPlan TEXT);
@@ -44,14 +45,16 @@ INSERT INTO Transactions (TransactionID, Amount, AgentNumber, PolicyNumber, Poli
   VALUES (1, 12.0, '1234', '1000201', '01201', '2026-12-02T10:15:00', '2026-12-02T18:00:00', '1234', '0215', 'P', '2026-12-01T00:00:00', 11, 32.0, 1, '5521', 12.0, 'PRM', 1, 'PDA');
 
 INSERT INTO OtherBusiness (OtherBusinessID, Application, PlanNumber, Amount, AgentNumber, TransDate, IsNewBusiness, PolicyNumber, UploadDate, CurrentMonth, NonCashOptionType, NonCashOptionNumber, NonCashOptionAmt, Premium, PremMult, Name, PhoneNumber, UploadedFlag, BatchNumber, PDABatchStatus, CollectionType, SentToMain, Source)
-  VALUES (1, 'A-5501', '01201', 30.0, '1234', '2026-12-03T11:00:00', 1, '', '2026-12-03T18:00:00', '2026-12-01T00:00:00', NULL, NULL, NULL, 30.0, 1, 'ELENA CRUZ', '7875550501', 1, '0011', 'P', 'PRN', 1, 'PDA');
+  VALUES (1, 'A5501', '01201', 30.0, '1234', '2026-12-03T11:00:00', 1, '', '2026-12-03T18:00:00', '2026-12-01T00:00:00', NULL, NULL, NULL, 30.0, 1, 'ELENA CRUZ', '7875550501', 1, '0011', 'P', 'PRN', 1, 'PDA');
 INSERT INTO OtherBusiness (OtherBusinessID, Application, PlanNumber, Amount, AgentNumber, TransDate, IsNewBusiness, PolicyNumber, UploadDate, CurrentMonth, NonCashOptionType, NonCashOptionNumber, NonCashOptionAmt, Premium, PremMult, Name, PhoneNumber, UploadedFlag, BatchNumber, PDABatchStatus, CollectionType, SentToMain, Source)
   VALUES (2, '', '', 45.0, '1234', '2026-12-04T09:30:00', 0, '7000301', '2026-12-04T18:00:00', '2026-12-01T00:00:00', NULL, NULL, NULL, 45.0, 1, 'PABLO RIOS', '7875550601', 1, '0012', 'P', 'SRO-P', 1, 'PDA');
 
 INSERT INTO PolicyLoans VALUES ('3000101', 'ISABEL MORALES', '05100');
 
-INSERT INTO Client VALUES (1, 'PABLO', 'A', 'RIOS', 'LOPEZ', '7875550601');
-INSERT INTO Client VALUES (2, 'SONIA', '', 'MENDEZ', 'DIAZ', '7875550602');
+INSERT INTO Client VALUES (1, 'PABLO', 'A', 'RIOS', 'LOPEZ', '7875550601',
+  'PO BOX 301', '', 'PONCE', 'PR', '00716', '12 CALLE SOL', 'URB. LAS FLORES', 'PONCE', 'PR', '00716', '7875550611', 'pablo.rios@example.com');
+INSERT INTO Client VALUES (2, 'SONIA', '', 'MENDEZ', 'DIAZ', '7875550602',
+  '45 AVE. CENTRAL', 'APT. 2', 'PONCE', 'PR', '00717', '45 AVE. CENTRAL', 'APT. 2', 'PONCE', 'PR', '00717', '', '');
 INSERT INTO Vehicle VALUES (1, 1, '583-22-0301', '0301', 'HXK-301', 6, 2027, 'TOYOTA', 'COROLLA', 2021, '2021-05-10T00:00:00', '2027-06-01T00:00:00', '2T1BURHE0MC000301', 'R-300301', 'SRO01', '1234', 1, 540.0, 45.0, 'AUTO SEGURO', '', 0, 0, 0, 12, '7000301', 'A');
 INSERT INTO Vehicle VALUES (2, 2, '583-22-0302', '0302', 'JMT-702', 2, 2027, 'HONDA', 'CIVIC', 2019, '2019-02-01T00:00:00', '2027-03-01T00:00:00', '2HGFC2F50KH000702', 'R-300702', 'SRO01', '1234', 2, 480.0, 0, 'AUTO SEGURO', '', 0, 0, 0, 12, '7000302', 'A');
 

@@ -428,7 +428,7 @@ SELECT
 FROM Vehicle v
 LEFT JOIN Page p ON v.PageId = p.PageId
 LEFT JOIN Client c ON v.ClientId = c.Id
-WHERE v._id={androidId}
+WHERE v.Id={androidId}
 ");
                 connection.Disconnect();
                 // Only the first row is used. If nothing matches, the result is null.

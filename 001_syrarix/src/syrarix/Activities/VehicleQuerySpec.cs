@@ -138,6 +138,12 @@ namespace SyraRix.Activities
                 constraints.Add("lower(c.Paternal) LIKE ('" + LastName.ToLower().Replace("'", "''") + "%')");
             }
 
+            if (!string.IsNullOrWhiteSpace(SocialSecurityNumber))
+            {
+                // The digits typed match anywhere in the number, its dashes left out.
+                constraints.Add("replace(v.SSN, '-', '') LIKE ('%" + SocialSecurityNumber.Replace("'", "''") + "%')");
+            }
+
             if (!string.IsNullOrWhiteSpace(LicensePlate))
             {
                 // The plate matches anywhere in the value, unlike the names, which must match from

@@ -51,7 +51,7 @@ namespace SyraRix.ViewModels
 
         public int PolicyPlanMaxLength
         {
-            get { return 3; }
+            get { return 5; }
         }
 
         public bool IsNewBusiness { get; set; }

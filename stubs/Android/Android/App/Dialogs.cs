@@ -482,7 +482,7 @@ namespace Android.App
         public DatePickerDialog(Context context, IOnDateSetListener callBack, int year, int monthOfYear, int dayOfMonth) : base(context)
         {
             _listener = callBack;
-            DatePicker = new DatePicker(context);
+            DatePicker = new DatePicker(context) { Id = Android.Resource.Id.DatePicker };
             DatePicker.UpdateDate(year, monthOfYear, dayOfMonth);
             SetView(DatePicker);
             SetButton(DialogInterface.ButtonPositive, context.GetString(Android.Resource.String.Ok), (s, e) => ReportDate());

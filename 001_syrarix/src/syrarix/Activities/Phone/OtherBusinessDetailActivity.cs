@@ -118,8 +118,10 @@ namespace SyraRix.Activities.Phone
 
             ICursor cursor = this.ContentResolver.Query(FormProvider.Constants.CONTENT_URI, new String[] { "_id" }, "esign=?", new String[] { esignNumber }, null);
 
+            // A payment whose form is not on this device (an orphan, as CollectionsHealthActivity
+            // lists them) gives id 0 too.
             if (!cursor.MoveToFirst())
-                throw new ArgumentException("Form with eSignNumber: " + esignNumber + " does not exist");
+                return 0;
 
             long id = long.Parse(cursor.GetString(0));
             cursor.Close();
