@@ -10,10 +10,10 @@ namespace RenreLioServer
 {
     /// <summary>
     /// A fresh SQLite file with the app's tables only (never AgentPin, ESignPrefix or the other
-    /// server tables): the agents of the agent's district (same first two characters), and the
-    /// pages, policies, transactions, other business, audit rows, vehicles and their clients of the
-    /// agent, or of the whole district for a district manager (third character '0'); policy loans
-    /// and non-cash types whole. PDAID is cleared: it marks the rows a device has still to push.
+    /// server tables): the agent row, and the pages, policies, transactions, other business, audit
+    /// rows, vehicles and their clients of the agent, or all of these for the whole district (same
+    /// first two characters) for a district manager (third character '0'), whose recon then offers
+    /// each agent and "All"; policy loans and non-cash types whole. PDAID is cleared: it marks the rows a device has still to push.
     /// </summary>
     public class AgentDownload
     {
@@ -22,7 +22,7 @@ namespace RenreLioServer
         // In this order: Policy and Vehicle follow their pages, Client its vehicles.
         private static readonly KeyValuePair<string, string>[] Tables =
         {
-            Table("Agent", "substr(AgentNumber, 1, 2) = @District"),
+            Table("Agent", Scope("AgentNumber")),
             Table("Page", Scope("AgentNumber")),
             Table("Policy", Scope("AgentNumber") + " OR PageID IN (SELECT PageID FROM main.Page)"),
             Table("Transactions", Scope("AgentNumber") + " OR " + Scope("CollectingAgent")),

@@ -1,6 +1,6 @@
 -- The server stand-in's data (invented): the tables of the agent's database renrelio.db3, which the
 -- server builds for each agent, and the server's own tables (PINs, e-sign prefixes, pushed rows).
--- Agent 1201 is the district manager of district 12 (third character '0'); 1234 is an agent.
+-- Agent 1201 is the district manager of district 12 (third character '0'); 1234 and 1245 are its agents.
 CREATE TABLE Agent (AgentID INTEGER PRIMARY KEY, AgentNumber TEXT, AgentName TEXT, CurrentMonth TEXT, LastSync TEXT);
 CREATE TABLE Page (PageID INTEGER PRIMARY KEY, PageNumber INT, AgentNumber TEXT, CurrentMonth TEXT, AddressLine1 TEXT, AddressLine2 TEXT, AddressLine3 TEXT, City TEXT, State TEXT, Zip TEXT, TotPremium REAL, TotCollection REAL, WorstDLP TEXT, WorstDLPMult INT, IsAllEFT INT);
 CREATE TABLE Policy (PolicyID INTEGER PRIMARY KEY, PageID INT, PolicyNumber TEXT, PolicyPlan TEXT, Premium REAL, DLP TEXT, FirstName TEXT, LastName TEXT, Phone TEXT, EFTIndicator INT, IsPage INT, OrigDLPMult INT, CurDLPMult INT, AgentNumber TEXT, NumberPlan TEXT, SSN TEXT, LastIssue INT, PayDay INT, PDUpdated INT, FaceAmount REAL, PDAID TEXT);
@@ -22,8 +22,10 @@ CREATE TABLE ESignPrefix (Prefix TEXT PRIMARY KEY, AgentNumber TEXT);
 
 INSERT INTO Agent VALUES (1, '1201', 'MARIA RIVERA', '2026-12-01T00:00:00', '2026-12-01T08:00:00');
 INSERT INTO Agent VALUES (2, '1234', 'JOSE ORTIZ', '2026-12-01T00:00:00', '2026-12-01T08:30:00');
+INSERT INTO Agent VALUES (3, '1245', 'LUIS VARGAS', '2026-12-01T00:00:00', '2026-12-01T08:45:00');
 INSERT INTO AgentPin VALUES ('1201', '7301', '4120');
 INSERT INTO AgentPin VALUES ('1234', '7334', '4134');
+INSERT INTO AgentPin VALUES ('1245', '7345', '4145');
 
 INSERT INTO NonCashTypes VALUES (1, 'Cheque');
 INSERT INTO NonCashTypes VALUES (2, 'Money Order');
@@ -33,6 +35,7 @@ INSERT INTO Page VALUES (1, 101, '1234', '2026-12-01T00:00:00', '12 CALLE SOL', 
 INSERT INTO Page VALUES (2, 102, '1234', '2026-12-01T00:00:00', '45 AVE. CENTRAL', '', '', 'PONCE', 'PR', '00717', 32.0, 12.0, '2026-11-01T00:00:00', 11, NULL);
 INSERT INTO Page VALUES (3, 103, '1234', '2026-12-01T00:00:00', '8 CALLE LUNA', '', '', 'JUANA DIAZ', 'PR', '00795', 25.0, 0, '2026-11-01T00:00:00', 11, 1);
 INSERT INTO Page VALUES (4, 201, '1201', '2026-12-01T00:00:00', '3 CALLE MAR', '', '', 'SALINAS', 'PR', '00751', 41.25, 0, '2026-09-01T00:00:00', 9, NULL);
+INSERT INTO Page VALUES (5, 104, '1245', '2026-12-01T00:00:00', '20 CALLE PAZ', '', '', 'COAMO', 'PR', '00769', 18.0, 18.0, '2026-12-01T00:00:00', 12, NULL);
 
 INSERT INTO Policy VALUES (1, 1, '1000101', '01201', 25.5, '2026-10-01T00:00:00', 'ANA', 'TORRES', '7875550101', 0, 1, 10, 10, '1234', '01201', '583-11-0101', 1, 5, 0, 10000, NULL);
 INSERT INTO Policy VALUES (2, 1, '1000102', '01203', 20.0, '2026-11-01T00:00:00', 'LUIS', 'TORRES', '7875550101', 0, 0, 11, 11, '1234', '01203', '583-11-0102', 0, 5, 0, 8000, NULL);
@@ -40,9 +43,12 @@ INSERT INTO Policy VALUES (3, 1, '1000103', '02100', 15.0, '2026-11-01T00:00:00'
 INSERT INTO Policy VALUES (4, 2, '1000201', '01201', 32.0, '2026-11-01T00:00:00', 'PEDRO', 'SANTIAGO', '7875550201', 0, 1, 11, 11, '1234', '01201', '583-11-0201', 1, 15, 0, 12000, NULL);
 INSERT INTO Policy VALUES (5, 3, '1000301', '01201', 25.0, '2026-11-01T00:00:00', 'CARMEN', 'VEGA', '7875550301', 1, 1, 11, 11, '1234', '01201', '583-11-0301', 1, 20, 0, 9000, NULL);
 INSERT INTO Policy VALUES (6, 4, '2000101', '01201', 41.25, '2026-09-01T00:00:00', 'JUAN', 'COLON', '7875550401', 0, 1, 9, 9, '1201', '01201', '583-11-0401', 1, 10, 0, 15000, NULL);
+INSERT INTO Policy VALUES (7, 5, '1000401', '01203', 18.0, '2026-12-01T00:00:00', 'NILDA', 'ORTEGA', '7875550701', 0, 1, 12, 12, '1245', '01203', '583-11-0701', 1, 10, 0, 6000, NULL);
 
 INSERT INTO Transactions (TransactionID, Amount, AgentNumber, PolicyNumber, PolicyPlan, TransactionDate, UploadDate, CollectingAgent, BatchNumber, PDABatchStatus, CurrentMonth, CurDLPMult, PagePremium, NonCashOption1Type, NonCashOption1Number, NonCashOption1Amt, CollectionType, SentToMain, Source)
   VALUES (1, 12.0, '1234', '1000201', '01201', '2026-12-02T10:15:00', '2026-12-02T18:00:00', '1234', '0215', 'P', '2026-12-01T00:00:00', 11, 32.0, 1, '5521', 12.0, 'PRM', 1, 'PDA');
+INSERT INTO Transactions (TransactionID, Amount, AgentNumber, PolicyNumber, PolicyPlan, TransactionDate, UploadDate, CollectingAgent, BatchNumber, PDABatchStatus, CurrentMonth, CurDLPMult, PagePremium, NonCashOption1Type, NonCashOption1Number, NonCashOption1Amt, CollectionType, SentToMain, Source)
+  VALUES (2, 18.0, '1245', '1000401', '01203', '2026-12-05T14:20:00', '2026-12-05T18:00:00', '1245', '0216', 'P', '2026-12-01T00:00:00', 12, 18.0, NULL, NULL, NULL, 'PRM', 1, 'PDA');
 
 INSERT INTO OtherBusiness (OtherBusinessID, Application, PlanNumber, Amount, AgentNumber, TransDate, IsNewBusiness, PolicyNumber, UploadDate, CurrentMonth, NonCashOptionType, NonCashOptionNumber, NonCashOptionAmt, Premium, PremMult, Name, PhoneNumber, UploadedFlag, BatchNumber, PDABatchStatus, CollectionType, SentToMain, Source)
   VALUES (1, 'A5501', '01201', 30.0, '1234', '2026-12-03T11:00:00', 1, '', '2026-12-03T18:00:00', '2026-12-01T00:00:00', NULL, NULL, NULL, 30.0, 1, 'ELENA CRUZ', '7875550501', 1, '0011', 'P', 'PRN', 1, 'PDA');
