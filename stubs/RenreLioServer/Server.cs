@@ -23,6 +23,7 @@ namespace RenreLioServer
         private readonly InstallerController _installer;
         private readonly AdminController _admin;
         private Thread _loop;
+        private volatile bool _stopping;
 
         public Server(string prefix, ServerData data)
         {
@@ -42,6 +43,9 @@ namespace RenreLioServer
 
         public void Stop()
         {
+            // The loop ends at the listener's first failure from here on, rather than asking it
+            // again while it closes.
+            _stopping = true;
             _listener.Close();
         }
 
@@ -56,7 +60,7 @@ namespace RenreLioServer
                 }
                 catch (Exception)
                 {
-                    if (!_listener.IsListening)
+                    if (_stopping || !_listener.IsListening)
                         return;
                     continue;
                 }
