@@ -51,6 +51,39 @@ namespace SyraRix.Tests
             }
         }
 
+        [Fact]
+        public void AtSyncAnOrphanNewBusinessPaymentOpensItsDetail()
+        {
+            using (var server = new CompanyServer())
+            using (var phone = ReconTests.SignedIn(server))
+            {
+                phone.Do("tap New and Other Business");
+                phone.Do("tap other_business_btn_new");
+                phone.Do("pick other_detail_type SRO Nuevo Negocio");
+                phone.Do("type other_detail_name ROSA PEREZ");
+                phone.Do("type other_detail_phone_number 7875550909");
+                phone.Do("type other_detail_plan SRO01");
+                phone.Do("type other_detail_app EA01");
+                phone.Do("type other_detail_premium 40");
+                phone.Do("tap Save");
+                phone.Do("tap Yes");
+                phone.Do("back");
+                phone.Do("tap Sync");
+                phone.Do("tap Secretary Login");
+                phone.Do("type secretary_pin_input 4134");
+                phone.Do("tap Submit");
+                ReconTests.Until(phone, "pda_sync_btn_sync");
+                var screen = phone.Do("tap pda_sync_btn_sync");
+                Assert.Equal("CollectionsHealthActivity", phone.Top);
+                Assert.Contains("ROSA PEREZ 7875550909 Application #: EA01", screen);
+
+                screen = phone.Do("pick lvCollectionsHealth 0");
+                Assert.Equal("OtherBusinessDetailActivity", phone.Top);
+                Assert.Contains("other_detail_app EditText \"EA01\" (disabled)", screen);
+                Assert.Contains("void_button Button \"Void\"", screen);
+            }
+        }
+
         /// <summary>
         /// A completed e-application's premium, as the form's Complete starts its collection: the
         /// photo of the ID card is required, the camera's picture goes into the form, and the
