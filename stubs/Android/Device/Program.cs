@@ -245,8 +245,6 @@ namespace Device
                     return name + " \"" + picker.DateTime.ToString("yyyy-MM-dd") + "\"" + state;
                 case ImageView image:
                     return id == null ? null : name + state;
-                case DatePicker picker:
-                    return name + " " + picker.DateTime.ToString("yyyy-MM-dd") + state;
                 case ViewGroup group:
                     return null;
                 default:
