@@ -78,7 +78,7 @@ namespace formbuilder.adapters
         {
             // Looks up the fragment by the tag form "android:switcher:<pager id>:<position>". It
             // returns null if no fragment has been added under that tag.
-            return this.fragmentManager.FindFragmentByTag("android:switcher:" + Resource.Id.pager + ":" + position);
+            return this.fragmentManager.FindFragmentByTag("android:switcher:" + Resource.Id.formbuilder__form_pager + ":" + position);
         }
 
         /// <summary>
