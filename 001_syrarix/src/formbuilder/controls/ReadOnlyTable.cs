@@ -56,7 +56,7 @@ namespace formbuilder.controls
 			{
 				var row = LayoutInflater.From(Context).Inflate(Resource.Layout.form_control_table_row, this, false).As<TableRow>();
 				var i = 0;
-				foreach (var jsonValue in data[j])
+				foreach (JsonValue jsonValue in data[j])
 				{
 					var view1 = new TextView(Context);
 					var constraintLayout = (string)jsonValue;
