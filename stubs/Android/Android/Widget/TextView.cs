@@ -192,10 +192,12 @@ namespace Android.Widget
         }
 
         // The device types here: the field takes focus, each character goes through the keyboard (digits only for number fields,
-        // capitals for cap-characters fields), the key listener and the input filters, then into the text.
+        // capitals for cap-characters fields), the key listener and the input filters, then into the text; typing clears
+        // the field's error, as on Android.
         public void Type(string text, bool replace = true)
         {
             RequestFocus();
+            Error = null;
             if (replace && Text.Length > 0)
                 Edit(0, Text.Length, "");
             foreach (var c in text ?? "")

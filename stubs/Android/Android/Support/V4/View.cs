@@ -125,7 +125,13 @@ namespace Android.Support.V4.View
                 return;
             item = Math.Max(0, Math.Min(item, _adapter.Count - 1));
             var changed = item != _current;
+            // As on Android: the current item again changes nothing; a new one is made before it is reported, and the pages
+            // it leaves out of reach go only after the report.
+            if (!changed && _populated)
+                return;
             _current = item;
+            if (_populated)
+                Populate(true);
             if (changed)
                 DispatchPageSelected(item);
             if (_populated)
@@ -169,14 +175,14 @@ namespace Android.Support.V4.View
             });
         }
 
-        private void Populate()
+        private void Populate(bool keepPages = false)
         {
             _populated = true;
             var count = _adapter.Count;
             _adapter.StartUpdate(this);
             var first = Math.Max(0, _current - _offscreenPageLimit);
             var last = Math.Min(count - 1, _current + _offscreenPageLimit);
-            foreach (var item in _items.Where(i => i.Position < first || i.Position > last).ToList())
+            foreach (var item in _items.Where(i => !keepPages && (i.Position < first || i.Position > last)).ToList())
             {
                 _items.Remove(item);
                 _adapter.DestroyItem(this, item.Position, item.Object);
