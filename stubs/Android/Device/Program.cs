@@ -230,11 +230,14 @@ namespace Device
                 case Android.Support.V7.Widget.RecyclerView recycler:
                     return name + " (" + recycler.ChildCount + " rows)" + state;
                 case EditText edit:
-                    return name + " \"" + edit.Text + "\"" + (edit.Text.Length == 0 && !string.IsNullOrEmpty(edit.Hint) ? " (hint \"" + edit.Hint + "\")" : "") + state;
+                    return name + " \"" + edit.Text + "\"" + (edit.Text.Length == 0 && !string.IsNullOrEmpty(edit.Hint) ? " (hint \"" + edit.Hint + "\")" : "")
+                        + (string.IsNullOrEmpty(edit.Error) ? "" : " (error \"" + edit.Error + "\")") + state;
                 case TextView text:
                     return id == null && string.IsNullOrWhiteSpace(text.Text) ? null : name + " \"" + text.Text + "\"" + state;
                 case ImageView image:
                     return id == null ? null : name + state;
+                case SignaturePad.SignaturePadView pad:
+                    return name + (pad.IsBlank ? " (blank)" : " (signed)") + state;
                 case ViewGroup group:
                     return null;
                 default:

@@ -399,13 +399,20 @@ namespace Android.App
                 }
         }
 
-        // A shown view of the top screen named by its id, else by its text (case and surrounding blanks ignored).
+        // A shown view of the top screen named by its id, else by its text (case and surrounding blanks ignored);
+        // "ID#N" (or "TEXT#N") names the N-th shown view with that id (or text), where a screen repeats one (the
+        // form controls); a view with no id (the signature pad) goes by its type's name.
         public static View FindView(string idOrText)
         {
             var views = ShownViews(ScreenRoot).ToList();
+            var hash = idOrText.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(idOrText.Substring(hash + 1), out var nth))
+                return views.Where(v => v.Id != View.NoId && IdName(v.Id) == idOrText.Substring(0, hash)
+                    || v is TextView t && string.Equals(t.Text.Trim(), idOrText.Substring(0, hash), StringComparison.OrdinalIgnoreCase)).Skip(nth - 1).FirstOrDefault();
             return views.FirstOrDefault(v => v.Id != View.NoId && IdName(v.Id) == idOrText)
                 ?? views.FirstOrDefault(v => v is TextView t && string.Equals(t.Text.Trim(), idOrText.Trim(), StringComparison.OrdinalIgnoreCase))
-                ?? views.FirstOrDefault(v => v.Id != View.NoId && string.Equals(IdName(v.Id), idOrText, StringComparison.OrdinalIgnoreCase));
+                ?? views.FirstOrDefault(v => v.Id != View.NoId && string.Equals(IdName(v.Id), idOrText, StringComparison.OrdinalIgnoreCase))
+                ?? views.FirstOrDefault(v => v.Id == View.NoId && v.GetType().Name == idOrText);
         }
 
         // The options a spinner offers, as its drop-down rows read.
