@@ -362,7 +362,7 @@ namespace SyraRix
 
         private bool IsAppMissing(string esignNumber)
         {
-            var cursor = ContentResolver.Query(formbuilder.repositories.FormProvider.Constants.CONTENT_URI, new[] { "esign" }, string.Format("{0}=? and {1}=?", "status", "esign"), new[] { FormApplication.STATUS_COMPLETED.ToString(), esignNumber }, null);
+            var cursor = ContentResolver.Query(formbuilder.repositories.FormProvider.Constants.CONTENT_URI, new[] { "esign" }, string.Format("{0} IN (?,?) and {1}=?", "status", "esign"), new[] { FormApplication.STATUS_COMPLETED.ToString(), FormApplication.STATUS_IN_PROGRESS.ToString(), esignNumber }, null);
             var isEmpty = cursor.IsEmpty();
             cursor.Close();
 
