@@ -361,8 +361,8 @@ namespace Android.App
             return activity.PreparedOptionsMenu().VisibleItems.Cast<IMenuItem>().ToList();
         }
 
-        // The title of the current activity (the action bar's when the app set one).
-        public static string Title => CurrentActivity?.CurrentTitle;
+        // The title of the current activity (the action bar's when the app set one), or of its action mode while one covers the bar.
+        public static string Title => CurrentActivity?.CurrentActionMode?.Title ?? CurrentActivity?.CurrentTitle;
 
         // "name" of an app id, "android:name" of a framework id, null for none.
         public static string IdName(int id) => id == View.NoId ? null : ResourceTable.IdName(id);
