@@ -510,7 +510,9 @@ namespace Android.App
                     break;
                 case AdapterView list:
                     var row = list.RowAt(position) ?? throw new ArgumentOutOfRangeException(nameof(position), list + " has " + list.Count + " rows");
-                    list.PerformItemClick(row, position, list.GetItemIdAtPosition(position));
+                    // A row its adapter disables takes no click, as on Android.
+                    if (!(list.RawAdapter is IListAdapter rows) || rows.IsEnabled(position))
+                        list.PerformItemClick(row, position, list.GetItemIdAtPosition(position));
                     break;
                 case Android.Support.V4.View.ViewPager pager:
                     if (pager.Adapter == null || position < 0 || position >= pager.Adapter.Count)
