@@ -387,8 +387,8 @@ namespace Android.App
             return activity.PreparedOptionsMenu().VisibleItems.Cast<IMenuItem>().ToList();
         }
 
-        // The title of the current activity (the action bar's when the app set one).
-        public static string Title => CurrentActivity?.CurrentTitle;
+        // The title of the current activity (the action bar's when the app set one), or of its action mode while one covers the bar.
+        public static string Title => CurrentActivity?.CurrentActionMode?.Title ?? CurrentActivity?.CurrentTitle;
 
         // "name" of an app id, "android:name" of a framework id, null for none.
         public static string IdName(int id) => id == View.NoId ? null : ResourceTable.IdName(id);
@@ -425,13 +425,20 @@ namespace Android.App
                 }
         }
 
-        // A shown view of the top screen named by its id, else by its text (case and surrounding blanks ignored).
+        // A shown view of the top screen named by its id, else by its text (case and surrounding blanks ignored);
+        // "ID#N" (or "TEXT#N") names the N-th shown view with that id (or text), where a screen repeats one (the
+        // form controls); a view with no id (the signature pad) goes by its type's name.
         public static View FindView(string idOrText)
         {
             var views = ShownViews(ScreenRoot).ToList();
+            var hash = idOrText.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(idOrText.Substring(hash + 1), out var nth))
+                return views.Where(v => v.Id != View.NoId && IdName(v.Id) == idOrText.Substring(0, hash)
+                    || v is TextView t && string.Equals(t.Text.Trim(), idOrText.Substring(0, hash), StringComparison.OrdinalIgnoreCase)).Skip(nth - 1).FirstOrDefault();
             return views.FirstOrDefault(v => v.Id != View.NoId && IdName(v.Id) == idOrText)
                 ?? views.FirstOrDefault(v => v is TextView t && string.Equals(t.Text.Trim(), idOrText.Trim(), StringComparison.OrdinalIgnoreCase))
-                ?? views.FirstOrDefault(v => v.Id != View.NoId && string.Equals(IdName(v.Id), idOrText, StringComparison.OrdinalIgnoreCase));
+                ?? views.FirstOrDefault(v => v.Id != View.NoId && string.Equals(IdName(v.Id), idOrText, StringComparison.OrdinalIgnoreCase))
+                ?? views.FirstOrDefault(v => v.Id == View.NoId && v.GetType().Name == idOrText);
         }
 
         // The options a spinner offers, as its drop-down rows read.
@@ -529,7 +536,9 @@ namespace Android.App
                     break;
                 case AdapterView list:
                     var row = list.RowAt(position) ?? throw new ArgumentOutOfRangeException(nameof(position), list + " has " + list.Count + " rows");
-                    list.PerformItemClick(row, position, list.GetItemIdAtPosition(position));
+                    // A row its adapter disables takes no click, as on Android.
+                    if (!(list.RawAdapter is IListAdapter rows) || rows.IsEnabled(position))
+                        list.PerformItemClick(row, position, list.GetItemIdAtPosition(position));
                     break;
                 case Android.Support.V4.View.ViewPager pager:
                     if (pager.Adapter == null || position < 0 || position >= pager.Adapter.Count)
