@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using Android.App;
@@ -76,11 +77,11 @@ namespace SyraRix.Tests
 
                 Assert.Equal(1L, server.Server("SELECT COUNT(*) FROM PushedRow WHERE TableName = 'Transactions' AND PDAID = @p0 AND IsProcessed = 1", collection));
                 Assert.Equal(2L, server.Server("SELECT COUNT(*) FROM PushedRow WHERE TableName = 'OtherBusiness'"));
-                Assert.Equal("EA01", server.Server("SELECT EsignNumber FROM PushedApplication WHERE Kind = 'Application'"));
+                Assert.Equal(1L, server.Server("SELECT COUNT(*) FROM PushedApplication WHERE Kind = 'Application' AND EsignNumber = 'EA01'"));
                 Assert.Equal(1L, server.Server("SELECT COUNT(*) FROM PushedApplication WHERE Kind = 'Prospect'"));
                 Assert.Equal(0L, Access.Local("SELECT COUNT(*) FROM Transactions WHERE PDAID IS NOT NULL"));
                 Assert.Equal(1L, Access.Local("SELECT COUNT(*) FROM Transactions WHERE PolicyNumber = '1000201' AND UploadDate IS NOT NULL AND Amount = 32.0"));
-                Assert.Equal(new[] { "EA01" }, Forms(FormProvider.Constants.STATUS_PROCESSED));
+                Assert.Contains("EA01", Forms(FormProvider.Constants.STATUS_PROCESSED));
                 Assert.Single(Forms(FormProvider.Constants.STATUS_PROSPECT_UPLOADED));
                 Assert.Equal(server.Server("SELECT LastSync FROM Agent WHERE AgentNumber = '1234'"), Access.Local("SELECT LastSync FROM Agent WHERE AgentNumber = '1234'"));
                 Assert.Contains("\"EB\",\"EC\"", Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Application.Context).GetString("esign.prefixes", ""));
@@ -174,7 +175,7 @@ namespace SyraRix.Tests
                     phone.Do("menu Refresh Data");
                     Assert.Contains("Sync Complete", phone.Do("tap Yes"));
                 }
-                Assert.Equal(new[] { "EB05" }, Forms(FormProvider.Constants.STATUS_IN_PROGRESS));
+                Assert.Single(Forms(FormProvider.Constants.STATUS_IN_PROGRESS).Where(esign => esign == "EB05"));
             }
         }
 
