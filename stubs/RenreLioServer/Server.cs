@@ -22,7 +22,6 @@ namespace RenreLioServer
         private readonly PdaController _pda;
         private readonly InstallerController _installer;
         private readonly AdminController _admin;
-        private Thread _loop;
 
         public Server(string prefix, ServerData data)
         {
@@ -33,11 +32,15 @@ namespace RenreLioServer
             _admin = new AdminController(data);
         }
 
+        /// <summary>
+        /// Requests are taken with callbacks, not by a thread waiting in GetContext: Mono's listener
+        /// does not wake such a thread when it closes, and a thread left waiting breaks the unloading
+        /// of the tests' domain.
+        /// </summary>
         public void Start()
         {
             _listener.Start();
-            _loop = new Thread(Listen) { IsBackground = true, Name = "RenreLioServer" };
-            _loop.Start();
+            _listener.BeginGetContext(Accept, null);
         }
 
         public void Stop()
@@ -45,23 +48,27 @@ namespace RenreLioServer
             _listener.Close();
         }
 
-        private void Listen()
+        private void Accept(IAsyncResult next)
         {
-            while (true)
+            HttpListenerContext context;
+            try
             {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    if (!_listener.IsListening)
-                        return;
-                    continue;
-                }
-                ThreadPool.QueueUserWorkItem(state => Serve(context));
+                context = _listener.EndGetContext(next);
             }
+            catch (Exception)
+            {
+                context = null;
+            }
+            try
+            {
+                _listener.BeginGetContext(Accept, null);
+            }
+            catch (Exception)
+            {
+                // The listener has closed: no more requests.
+            }
+            if (context != null)
+                ThreadPool.QueueUserWorkItem(state => Serve(context));
         }
 
         private void Serve(HttpListenerContext context)
