@@ -234,13 +234,17 @@ namespace Android.App
             }
         }
 
+        // Work the pool runs, or has queued and not yet handed to a worker (Mono's own list of them, as its debugger reads it).
         private static bool BackgroundBusy()
         {
             ThreadPool.GetMaxThreads(out var maxWorkers, out _);
             ThreadPool.GetAvailableThreads(out var freeWorkers, out _);
             var busy = maxWorkers - freeWorkers - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
-            return busy > 0;
+            return busy > 0 || _queuedWork?.Invoke(null, null) is System.Collections.IEnumerable queued && queued.GetEnumerator().MoveNext();
         }
+
+        private static readonly System.Reflection.MethodInfo _queuedWork =
+            typeof(ThreadPool).GetMethod("GetQueuedWorkItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 
         #endregion
 
