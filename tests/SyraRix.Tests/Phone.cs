@@ -19,12 +19,12 @@ namespace SyraRix.Tests
         public static readonly string Home = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         static readonly string AppFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../001_syrarix"));
 
-        public Phone(bool keepData = false, int screenWidth = 480)
+        public Phone(bool keepData = false, int screenWidth = 480, int screenHeight = 800)
         {
             if (!keepData)
                 foreach (var entry in new DirectoryInfo(Home).GetFileSystemInfos())
                     if (entry is DirectoryInfo folder) folder.Delete(true); else entry.Delete();
-            Android.App.Device.Configure(typeof(SyraRixlication).Assembly, AppFolder, screenWidth, 800);
+            Android.App.Device.Configure(typeof(SyraRixlication).Assembly, AppFolder, screenWidth, screenHeight);
             Android.App.Device.Start();
         }
 
