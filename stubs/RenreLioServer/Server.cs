@@ -44,14 +44,12 @@ namespace RenreLioServer
         }
 
         /// <summary>
-        /// Stop ends IsListening, which Close alone leaves true under Mono, and the loop, which
-        /// Mono does not wake from a waiting GetContext.
+        /// Stop ends IsListening, which Close alone leaves true under Mono.
         /// </summary>
         public void Stop()
         {
             _listener.Stop();
             _listener.Close();
-            _loop.Abort();
         }
 
         private void Accept(IAsyncResult next)
