@@ -11,27 +11,6 @@ namespace SyraRix.Tests
     {
         public static string Database => Path.Combine(Phone.Home, "renrelio.db3");
 
-        public static string FirstStart(this Phone phone, CompanyServer server, string pin = "4134")
-        {
-            phone.Do("tap Settings");
-            phone.Do("type config_txt_server_ip " + server.Address);
-            phone.Do("tap Save");
-            phone.Do("type secretary_pin_input " + pin);
-            return phone.Do("tap Submit");
-        }
-
-        /// <summary>Secretary PIN, change of agent, the pull, then the login: the main screen.</summary>
-        public static string Bootstrap(this Phone phone, CompanyServer server, string agent = "1234", string pin = "4134")
-        {
-            phone.FirstStart(server, pin);
-            phone.Do("menu Change Agent");
-            phone.Do("type change_agent_number " + agent);
-            Assert.Contains("Sync Complete", phone.Do("tap Ok"));
-            phone.Do("tap Ok");
-            phone.Do("type login_agent_number " + agent);
-            return phone.Do("tap Login");
-        }
-
         /// <summary>From the main screen through the secretary login to the sync menu.</summary>
         public static string SyncMenu(this Phone phone, string pin = "4134")
         {

@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using Xunit;
 
 namespace SyraRix.Tests
@@ -14,30 +13,7 @@ namespace SyraRix.Tests
         {
             using (var server = new CompanyServer())
             using (var phone = new Phone())
-            {
-                phone.Do("tap Settings");
-                phone.Do("type config_txt_server_ip " + server.Address);
-                phone.Do("tap Save");
-                phone.Do("type secretary_pin_input 4134");
-                phone.Do("tap Submit");
-                Await(phone, "Change Agent");
-                phone.Do("menu Change Agent");
-                phone.Do("type change_agent_number 1234");
-                phone.Do("tap Ok");
-                Await(phone, "Sync Complete");
-                phone.Do("tap Ok");
-            }
-        }
-
-        // The app's background work (the PIN check, the downloads) may start only after the
-        // device has gone idle, so the next screen is waited for.
-        static void Await(Phone phone, string text)
-        {
-            for (int i = 0; i < 500 && !phone.Screen.Contains(text); i++)
-            {
-                Thread.Sleep(20);
-                Android.App.Device.RunUntilIdle();
-            }
+                phone.Bootstrap(server);
         }
 
         public void Dispose()

@@ -17,9 +17,8 @@ namespace SyraRix.Tests
         static Phone AgentOnPage101(CompanyServer server)
         {
             var phone = new Phone();
-            foreach (var command in new[] { "tap Settings", "type config_txt_server_ip " + server.Address, "tap Save",
-                "type secretary_pin_input 4134", "tap Submit", "menu Change Agent", "type change_agent_number 1234", "tap Ok", "tap Ok",
-                "type login_agent_number 1234", "tap Login", "tap Search", "pick search_spn_results_by Page", "tap search_btn_search", "pick results_list 0" })
+            phone.Bootstrap(server);
+            foreach (var command in new[] { "tap Search", "pick search_spn_results_by Page", "tap search_btn_search", "pick results_list 0" })
                 phone.Do(command);
             Assert.Equal("RegularCollectionActivity", phone.Top);
             return phone;
@@ -46,9 +45,8 @@ namespace SyraRix.Tests
             using (var server = new CompanyServer())
             using (var phone = new Phone())
             {
-                foreach (var command in new[] { "tap Settings", "type config_txt_server_ip " + server.Address, "tap Save",
-                    "type secretary_pin_input 4134", "tap Submit", "menu Change Agent", "type change_agent_number 1234", "tap Ok", "tap Ok",
-                    "type login_agent_number 1234", "tap Login", "tap Search", "type search_txt_name ana" })
+                phone.Bootstrap(server);
+                foreach (var command in new[] { "tap Search", "type search_txt_name ana" })
                     phone.Do(command);
                 var byName = phone.Do("tap search_btn_search");
                 Assert.Contains("1 result(s)", byName);

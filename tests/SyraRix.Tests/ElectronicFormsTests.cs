@@ -19,8 +19,7 @@ namespace SyraRix.Tests
         static Phone SignedIn(CompanyServer server, int screenHeight = 800)
         {
             var phone = new Phone(screenHeight: screenHeight);
-            Run(phone, "tap Settings", "type config_txt_server_ip " + server.Address, "tap Save", "type secretary_pin_input 4134", "tap Submit",
-                "menu Change Agent", "type change_agent_number 1234", "tap Ok", "tap Ok", "type login_agent_number 1234", "tap Login");
+            phone.Bootstrap(server);
             return phone;
         }
 

@@ -72,7 +72,7 @@ namespace SyraRix.Tests
                 phone.Do("tap Secretary Login");
                 phone.Do("type secretary_pin_input 4134");
                 phone.Do("tap Submit");
-                ReconTests.Until(phone, "pda_sync_btn_sync");
+                phone.Until("pda_sync_btn_sync");
                 var screen = phone.Do("tap pda_sync_btn_sync");
                 Assert.Equal("CollectionsHealthActivity", phone.Top);
                 Assert.Contains("ROSA PEREZ 7875550909 Application #: EA01", screen);

@@ -47,6 +47,44 @@ namespace SyraRix.Tests
 
         public string Top => Android.App.Device.CurrentActivity?.GetType().Name;
 
+        /// <summary>A new user's way in, as the README's start shows it: the server's address and the secretary PIN.</summary>
+        public string FirstStart(CompanyServer server, string secretaryPin = "4134")
+        {
+            Do("tap Settings");
+            Do("type config_txt_server_ip " + server.Address);
+            Do("tap Save");
+            Do("type secretary_pin_input " + secretaryPin);
+            return Do("tap Submit");
+        }
+
+        /// <summary>Then the change of agent, the pull and the login: the main screen.</summary>
+        public string Bootstrap(CompanyServer server, string agent = "1234", string secretaryPin = "4134")
+        {
+            FirstStart(server, secretaryPin);
+            Until("menu: Refresh Data | Change Agent");
+            Do("menu Change Agent");
+            Do("type change_agent_number " + agent);
+            Do("tap Ok");
+            Until("Sync Complete");
+            Do("tap Ok");
+            Until("login_agent_number");
+            Do("type login_agent_number " + agent);
+            Do("tap Login");
+            Until("== MainActivity");
+            return Screen;
+        }
+
+        /// <summary>Work that the app hands to a background thread may not have started when a command returns.</summary>
+        public void Until(string text)
+        {
+            for (int i = 0; i < 1000 && !Screen.Contains(text); i++)
+            {
+                System.Threading.Thread.Sleep(10);
+                Android.App.Device.RunUntilIdle();
+            }
+            Assert.Contains(text, Screen);
+        }
+
         public void Dispose()
         {
             Android.App.Device.Shutdown();

@@ -11,33 +11,8 @@ namespace SyraRix.Tests
         internal static Phone SignedIn(CompanyServer server, string agent = "1234", string secretaryPin = "4134")
         {
             var phone = new Phone();
-            phone.Do("tap Settings");
-            phone.Do("type config_txt_server_ip " + server.Address);
-            phone.Do("tap Save");
-            phone.Do("type secretary_pin_input " + secretaryPin);
-            phone.Do("tap Submit");
-            Until(phone, "menu: Refresh Data | Change Agent");
-            phone.Do("menu Change Agent");
-            phone.Do("type change_agent_number " + agent);
-            phone.Do("tap Ok");
-            Until(phone, "Sync Complete");
-            phone.Do("tap Ok");
-            Until(phone, "login_agent_number");
-            phone.Do("type login_agent_number " + agent);
-            phone.Do("tap Login");
-            Until(phone, "== MainActivity");
+            phone.Bootstrap(server, agent, secretaryPin);
             return phone;
-        }
-
-        /// <summary>Work that the app hands to a background thread may not have started when a command returns.</summary>
-        internal static void Until(Phone phone, string text)
-        {
-            for (int i = 0; i < 1000 && !phone.Screen.Contains(text); i++)
-            {
-                System.Threading.Thread.Sleep(10);
-                Android.App.Device.RunUntilIdle();
-            }
-            Assert.Contains(text, phone.Screen);
         }
 
         internal static object Scalar(string sql)
