@@ -224,14 +224,6 @@ namespace Android.App
                             Monitor.Wait(_lock, 10);
                     continue;
                 }
-                // Work the app has queued but the pool has not started yet is not busy: the pool
-                // takes its work in order, so once a marker queued now has run, that work has started.
-                var marker = new ManualResetEventSlim();
-                ThreadPool.QueueUserWorkItem(state => marker.Set());
-                marker.Wait(5000);
-                Thread.Sleep(1);
-                if (BackgroundBusy())
-                    continue;
                 var action = TakeNext(true);
                 if (action == null)
                 {
