@@ -27,7 +27,7 @@ namespace IxbeRo.Tests
             Connection = new Connection(Path_, Logger);
         }
 
-        public static string DataFile(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name);
+        public static string DataFile(string name) => Path.Combine(Path.GetDirectoryName(typeof(AgentDatabase).Assembly.Location), "Data", name);
 
         public static void Exec(string dbPath, string sql)
         {

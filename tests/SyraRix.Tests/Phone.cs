@@ -17,7 +17,9 @@ namespace SyraRix.Tests
     public sealed class Phone : IDisposable
     {
         public static readonly string Home = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-        static readonly string AppFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../001_syrarix"));
+        /// <summary>The folder of the test assembly (the runner shares no AppDomain base with it).</summary>
+        public static readonly string TestFolder = Path.GetDirectoryName(typeof(Phone).Assembly.Location);
+        static readonly string AppFolder = Path.GetFullPath(Path.Combine(TestFolder, "../../../../../001_syrarix"));
 
         public Phone(bool keepData = false, int screenWidth = 480, int screenHeight = 800)
         {
@@ -106,7 +108,7 @@ namespace SyraRix.Tests
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             Address = "127.0.0.1:" + port;
-            var data = RenreLioServer.ServerData.Open(Folder, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"));
+            var data = RenreLioServer.ServerData.Open(Folder, Path.Combine(Phone.TestFolder, "Data"));
             _server = new RenreLioServer.Server("http://" + Address + "/RenreLioServ/", data);
             _server.Start();
         }

@@ -44,7 +44,7 @@ namespace SyraRix.Tests
                     cn.Open();
                     using (var cmd = cn.CreateCommand())
                     {
-                        cmd.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "renrelio.sql"));
+                        cmd.CommandText = File.ReadAllText(Path.Combine(Phone.TestFolder, "Data", "renrelio.sql"));
                         cmd.ExecuteNonQuery();
                         cmd.CommandText = spec.Query;
                         var plates = new List<string>();
