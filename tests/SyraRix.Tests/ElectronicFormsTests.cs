@@ -133,6 +133,20 @@ namespace SyraRix.Tests
             }
         }
 
+        [Fact]
+        public void AnAgentWithNoSavedFormsStartsANewPolicyFromTheBlankFormOfTheChosenTemplates()
+        {
+            using (var server = new CompanyServer())
+            using (var phone = new Phone(screenHeight: 1280))
+            {
+                phone.Bootstrap(server, "1245", "4145");
+                Run(phone, "tap Calculator", "pick spPlans Accident", "tap txtCFacAFace10cnt", "tap No", "tap Proceed");
+                Assert.Contains("0: Funeral & Accident Plan Blank", phone.Do("tap Yes"));
+                Assert.Contains("TextView \"Policy Holder\"", phone.Do("pick dialog 0"));
+                Assert.Equal("FormBuilderActivity", phone.Top);
+            }
+        }
+
         static int Regex(string text, string pattern) => System.Text.RegularExpressions.Regex.Matches(text, System.Text.RegularExpressions.Regex.Escape(pattern)).Count;
 
         [Fact]

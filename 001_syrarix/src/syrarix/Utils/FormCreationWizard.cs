@@ -127,6 +127,7 @@ namespace SyraRix.Utils
 				if (needsConsentPage) formNumbers.Add(CONSENT_FORM_NUMBER);
 
 				JsonObject form = MergeForms(formNumbers);
+				CreateBlankForm(form.ToString(), string.Join(",", formNumbers));
 				ShowReplacementQuestionDialog(form.ToString(), string.Join(",", formNumbers));
 			};
 
@@ -141,6 +142,22 @@ namespace SyraRix.Utils
 			// toggles selection in place instead.
 			dialog.ListView.OnItemClickListener = listener;
 			dialog.Show();
+		}
+
+		/// <summary>
+		/// The blank form of the chosen templates, that a new policy starts from in the import
+		/// list; it replaces the one of an earlier run, and the app deletes it at the next launch.
+		/// </summary>
+		void CreateBlankForm(string form, string commaSeperatedFormNumbers)
+		{
+			var cv = new ContentValues();
+			cv.Put("json", form);
+			cv.Put("status", FormProvider.Constants.STATUS_BLANK);
+			cv.Put("name", name);
+			cv.Put("number", commaSeperatedFormNumbers);
+			cv.Put("description", "Blank");
+			context.ContentResolver.Delete(FormProvider.Constants.CONTENT_URI, "status=?", new[] { FormProvider.Constants.STATUS_BLANK.ToString() });
+			context.ContentResolver.Insert(FormProvider.Constants.CONTENT_URI, cv);
 		}
 
 		void ShowReplacementQuestionDialog(string mergedForms, string commaSeperatedFormNumbers)
