@@ -52,12 +52,8 @@ namespace PelvoFen
 			data = Sanitize (form);
 		}
 
-		/// <summary>
-		/// The value passed is written as it is to the is-a-new-application key, so a replacement
-		/// is stored as true under that name.
-		/// </summary>
 		public FormDataBuilder setReplacementStatus (bool isAReplacement) {
-			data [IS_A_NEW_APPLICATION] = isAReplacement;
+			data [IS_A_NEW_APPLICATION] = !isAReplacement;
 			return this;
 		}
 
