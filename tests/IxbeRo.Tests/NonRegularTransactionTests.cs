@@ -30,6 +30,18 @@ namespace IxbeRo.Tests
         }
 
         [Fact]
+        public void AVoidedOtherPaymentIsAuditedWithItsAmountAfterPaymentOf()
+        {
+            using (var db = new AgentDatabase())
+            {
+                Assert.True(db.OtherBusiness.Insert(new NonRegularTransaction("ROSA PEREZ", "1234", "1000888", "01201", CollectionType.Misc, 1, new Money(40.0), null, "7875550909")));
+
+                Assert.True(db.OtherBusiness.CancelNewAndOtherTransaction(db.OtherBusiness.GetNonPageTransactionsDoneSoFar().Single(), null));
+                Assert.StartsWith("Cancelled other collection payment of $40.00 for policy 1000888 plan ", (string)db.Scalar("SELECT Description FROM Audit"));
+            }
+        }
+
+        [Fact]
         public void TheDaysListLeavesOutUploadedRowsAndVehiclePaymentsOfAPage()
         {
             using (var db = new AgentDatabase())

@@ -52,21 +52,16 @@ namespace IxbeRo.Repositories
 			string policyAppNumber = string.Empty;
 			if (tran.IsNewBusiness) {
 				desc.Append ("Cancelled new collection payment of ");
-				policyAppNumber = tran.Application.Trim();
-				desc.Append (" for application ");
+				policyAppNumber = " for application " + tran.Application.Trim();
 			} 
 		    else {
 				desc.Append ("Cancelled other collection payment of ");
-				policyAppNumber = tran.PolicyNumber.Trim();
-				desc.Append (" for policy ");
+				policyAppNumber = " for policy " + tran.PolicyNumber.Trim();
 			} 
 
-			desc.Append (policyAppNumber);
 			string collectionType = string.Empty;
             if (!isDiscountTran)
             {
-                // The amount follows the policy or application number with no separator between
-                // them.
                 desc.Append(tran.Amount.ToString());
                 collectionType = tran.CollectionType.Code;
             }
@@ -80,6 +75,7 @@ namespace IxbeRo.Repositories
                 desc.Append(discountAmount.ToString());
                 collectionType = CollectionType.Discount.Code;
             }
+			desc.Append (policyAppNumber);
 			desc.Append (" plan ");
 			desc.Append (tran.PolicyPlan);
 
