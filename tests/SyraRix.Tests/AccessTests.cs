@@ -158,6 +158,26 @@ namespace SyraRix.Tests
         }
 
         [Fact]
+        public void ARefusedChangeOfAgentLeavesTheAgentHeHad()
+        {
+            using (var server = new CompanyServer())
+            using (var phone = new Phone())
+            {
+                phone.Bootstrap(server);
+                phone.SyncMenu();
+                phone.Do("menu Change Agent");
+                phone.Do("type change_agent_number 1201");
+                phone.Do("tap Ok");
+                phone.Until("Sync Failed. Please Try Again");
+                phone.Do("tap Ok");
+
+                phone.Do("tap Secretary Login");
+                phone.Do("type secretary_pin_input 4134");
+                Assert.Contains("Agent Number : 1234", phone.Do("tap Submit"));
+            }
+        }
+
+        [Fact]
         public void TheAgentPinGivesTheSecretaryPinAndASyncMenuWithoutItsMenu()
         {
             using (var server = new CompanyServer())

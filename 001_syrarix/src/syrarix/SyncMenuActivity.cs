@@ -262,6 +262,7 @@ namespace SyraRix
 		    catch (Exception exception)
 		    {
                 Log.Error("renrelio", "mainactivityviewmodel=>sync error : {0} {1}", exception.Message, exception.StackTrace);
+                TinyIoCContainer.Current.Resolve<AgentInfo>().ReloadAgentNumber();
 		        return false;
 		    }
 		}
