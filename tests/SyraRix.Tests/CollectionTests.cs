@@ -155,6 +155,17 @@ namespace SyraRix.Tests
         }
 
         [Fact]
+        public void AVehicleRowOpensNoPayDayItCannotSave()
+        {
+            using (var server = new CompanyServer())
+            using (var phone = AgentOnPage101(server))
+            {
+                phone.Do("longtap 7000301");
+                Assert.Equal("RegularCollectionActivity", phone.Top);
+            }
+        }
+
+        [Fact]
         public void VoidingTakesOnlySelectedPendingPaymentsBack()
         {
             using (var server = new CompanyServer())

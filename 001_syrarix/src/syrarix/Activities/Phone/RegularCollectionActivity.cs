@@ -179,11 +179,14 @@ namespace SyraRix.Activities.Phone
         }
 
         /// <summary>
-        /// A long click on a policy opens its client information, with the page's address.
+        /// A long click on a policy opens its client information, with the page's address; a
+        /// vehicle has no pay day to change there.
         /// </summary>
         void showClientInfo(int index)
         {
             var policy = _viewModel.PolicyViewModelFor(index).Policy;
+            if (policy.IsAuto)
+                return;
             var intent = new Intent(this, typeof(ClientInfoActivity));
             new SearchResultBundler(intent).Bundle(new SearchResult
                                                        {
