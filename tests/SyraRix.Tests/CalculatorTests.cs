@@ -142,6 +142,16 @@ namespace SyraRix.Tests
         }
 
         [Fact]
+        public void HeartCareOnAPhoneQuotesAsOnTheTablet()
+        {
+            using (var phone = Calculator(tablet: false))
+            {
+                Assert.Contains("txtHeartCalcPremium TextView \"Premium: $9.50\"", phone.Do("pick spPlans Heart Care"));
+                Assert.Equal("HeartCareActivity", phone.Top);
+            }
+        }
+
+        [Fact]
         public void HomeServiceFindsTheFaceForAPremiumWithItsRiders()
         {
             using (var phone = Calculator())

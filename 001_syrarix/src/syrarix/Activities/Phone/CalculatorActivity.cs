@@ -322,14 +322,14 @@ namespace SyraRix.Activities.Phone
 				}
 			}
 
-			// These three plans have only a fragment, so on small screens choosing them does
-			// nothing.
 			if (selectedItem.ToUpper().Equals("1ST DIAG. CANCER"))
 			{
 				b.PutString ("MenuDescSelected", "1ST DIAG. CANCER");
 				if (isXLarge) {
 					newFragment = new CancerFirstDiagFragment ();
-				} 
+				} else {
+					nextLayout = new Intent (this, typeof(SyraRix.Activities.Phone.CancerFirstDiagActivity));
+				}
 			}
 
 			if (selectedItem.ToUpper().Equals("HEART CARE"))
@@ -337,7 +337,9 @@ namespace SyraRix.Activities.Phone
 				b.PutString ("MenuDescSelected", "HEART CARE");
 				if (isXLarge) {
 					newFragment = new HeartCareFragment ();
-				} 
+				} else {
+					nextLayout = new Intent (this, typeof(SyraRix.Activities.Phone.HeartCareActivity));
+				}
 			}
 
 			if (selectedItem.ToUpper().Equals("RADIOTHERAPY"))
@@ -345,7 +347,9 @@ namespace SyraRix.Activities.Phone
 				b.PutString ("MenuDescSelected", "RADIOTHERAPY");
 				if (isXLarge) {
 					newFragment = new RadiotherapyFragment ();
-				} 
+				} else {
+					nextLayout = new Intent (this, typeof(SyraRix.Activities.Phone.RadiotherapyActivity));
+				}
 			}
 
 
