@@ -41,7 +41,7 @@ namespace RenreLioServer
 
         /// <summary>
         /// A row already pushed (same table and PDAID) is not added again; a Policy row pushed
-        /// again replaces the earlier one, as it carries the policy's latest pay day.
+        /// again with other values replaces the earlier one, as it carries the policy's latest pay day.
         /// </summary>
         public PushResult Store(SqliteConnection cn, string agent, string table, JObject[] rows)
         {
@@ -65,12 +65,11 @@ namespace RenreLioServer
                         Sql.P("@RowJson", row.ToString(Formatting.None)), Sql.P("@PushDate", now));
                     result.Stored++;
                 }
-                else if (table == "Policy")
-                {
-                    cn.Execute(@"UPDATE PushedRow SET RowJson = @RowJson, AgentNumber = @AgentNumber, PushDate = @PushDate,
-                                 IsProcessed = 0, ProcessedDate = NULL WHERE PushedRowID = @PushedRowID",
+                else if (table == "Policy" && cn.Execute(@"UPDATE PushedRow SET RowJson = @RowJson, AgentNumber = @AgentNumber, PushDate = @PushDate,
+                                 IsProcessed = 0, ProcessedDate = NULL WHERE PushedRowID = @PushedRowID AND RowJson <> @RowJson",
                         Sql.P("@RowJson", row.ToString(Formatting.None)), Sql.P("@AgentNumber", agent), Sql.P("@PushDate", now),
-                        Sql.P("@PushedRowID", existing));
+                        Sql.P("@PushedRowID", existing)) > 0)
+                {
                     result.Replaced++;
                 }
                 else
@@ -82,8 +81,9 @@ namespace RenreLioServer
         }
 
         /// <summary>
-        /// An application pushed again (same PDAID) replaces the earlier copy and waits to be
-        /// processed again.
+        /// An application pushed again (same PDAID, or else the same agent and e-sign number, as a
+        /// form the device pulled comes back with a new PDAID) replaces the earlier copy, which
+        /// stays processed if it was.
         /// </summary>
         public PushResult StoreApplications(SqliteConnection cn, string agent, string kind, JObject[] applications)
         {
@@ -105,7 +105,9 @@ namespace RenreLioServer
                     Sql.P("@UploadDate", now)
                 };
                 var existing = string.IsNullOrEmpty(pdaId) ? null :
-                    cn.Scalar("SELECT PushedApplicationID FROM PushedApplication WHERE PDAID = @PDAID", Sql.P("@PDAID", pdaId));
+                    cn.Scalar("SELECT PushedApplicationID FROM PushedApplication WHERE PDAID = @PDAID", Sql.P("@PDAID", pdaId)) ??
+                    cn.Scalar("SELECT PushedApplicationID FROM PushedApplication WHERE AgentNumber = @AgentNumber AND EsignNumber = @EsignNumber",
+                        Sql.P("@AgentNumber", agent), Sql.P("@EsignNumber", Json.Text(Field(application, "EsignNumber"))));
                 if (existing == null)
                 {
                     cn.Execute(@"INSERT INTO PushedApplication (Kind, AgentNumber, PDAID, EsignNumber, Name, Number, Description, CreatedAt, UpdatedAt, Json, UploadDate, IsProcessed)
@@ -117,8 +119,8 @@ namespace RenreLioServer
                 {
                     cn.Execute(@"UPDATE PushedApplication SET Kind = @Kind, AgentNumber = @AgentNumber, EsignNumber = @EsignNumber, Name = @Name,
                                  Number = @Number, Description = @Description, CreatedAt = @CreatedAt, UpdatedAt = @UpdatedAt, Json = @Json,
-                                 UploadDate = @UploadDate, IsProcessed = 0, ProcessedDate = NULL WHERE PDAID = @PDAID",
-                        parameters);
+                                 UploadDate = @UploadDate WHERE PushedApplicationID = @PushedApplicationID",
+                        parameters.Concat(new[] { Sql.P("@PushedApplicationID", existing) }).ToArray());
                     result.Replaced++;
                 }
             }

@@ -180,6 +180,36 @@ namespace SyraRix.Tests
         }
 
         [Fact]
+        public void AnApplicationTheServerSentComesBackOnceAndAPushAfterItsProcessingKeepsItProcessed()
+        {
+            using (var server = new CompanyServer())
+            using (var phone = new Phone())
+            {
+                server.Server(@"INSERT INTO PushedApplication (Kind, AgentNumber, PDAID, EsignNumber, Name, Number, Json, IsProcessed)
+                                VALUES ('Application', '1234', 'pending-fa09', 'FA09', 'ANA RIVERA - Form 39', '39', '{""controls"":[],""data"":{}}', 0)");
+                phone.Bootstrap(server);
+                server.Server("UPDATE Setting SET Value = '0' WHERE Name = 'ProcessOnPush'");
+                var completed = new ContentValues();
+                completed.Put(FormProvider.Constants.STATUS, FormProvider.Constants.STATUS_COMPLETED);
+                Application.Context.ContentResolver.Update(FormProvider.Constants.CONTENT_URI, completed, "esign=?", new[] { "FA09" });
+                Collect();
+                phone.SyncMenu();
+                Sync(phone);
+
+                new System.Net.WebClient().UploadString("http://" + server.Address + "/RenreLioServ/Admin.aspx/Process", "");
+                foreach (var step in new[] { "tap Ok", "tap Secretary Login", "type secretary_pin_input 4134", "tap Submit" })
+                    phone.Do(step);
+                Sync(phone);
+                foreach (var step in new[] { "tap Ok", "tap Secretary Login", "type secretary_pin_input 4134", "tap Submit", "menu Refresh Data" })
+                    phone.Do(step);
+                Assert.Contains("Sync Complete", phone.Do("tap Yes"));
+
+                Assert.Single(Forms(FormProvider.Constants.STATUS_PROCESSED).Where(esign => esign == "FA09"));
+                Assert.DoesNotContain("FA09", Forms(FormProvider.Constants.STATUS_IN_PROGRESS));
+            }
+        }
+
+        [Fact]
         public void ARestoreBringsBackTheDatabaseThatWasBackedUp()
         {
             using (var server = new CompanyServer())
