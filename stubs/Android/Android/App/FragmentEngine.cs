@@ -378,6 +378,9 @@ namespace Android.App
 
         public void PopBackStack() => Device.Post(() => PopBackStackImmediate());
 
+        // Pops the entry that Commit numbered id, with those above it (Android's POP_BACK_STACK_INCLUSIVE).
+        public void PopBackStack(int id) => Device.Post(() => { while (_backStack.Count > id && PopBackStackImmediate()) { } });
+
         // A <fragment> in a layout: created, added and given its view at once; the view goes where the tag stood.
         public static View InflateFragment(Context context, XmlAttributeSet attrs, ViewGroup parent)
         {
