@@ -169,7 +169,7 @@ namespace SyraRix.Tests
                 Assert.Contains("toast: Select at least one pending collection to void.", phone.Do("tap void_transactions_void"));
 
                 // The fifth check box is the uploaded payment's: it cannot be selected.
-                Assert.DoesNotContain("[x]", phone.Do("tap CHKitemSelected 4"));
+                Assert.Throws<InvalidOperationException>(() => phone.Do("tap CHKitemSelected 4"));
                 phone.Do("tap CHKitemSelected 2");
                 Assert.Contains("Check #5521: $20.50", phone.Do("tap void_transactions_non_cash"));
                 phone.Do("tap Ok");

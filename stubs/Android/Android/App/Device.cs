@@ -496,15 +496,14 @@ namespace Android.App
             RunUntilIdle();
         }
 
-        // Types into an enabled edit text (replacing its text), signs a signature pad with the text, or sets a date picker to a date ("2020-01-31").
+        // Types into an edit text (replacing its text), signs a signature pad with the text, or sets a date picker to a date ("2020-01-31").
         public static void Type(View view, string text)
         {
             RequireShown(view);
             switch (view)
             {
                 case EditText edit:
-                    if (edit.Enabled)
-                        edit.Type(text);
+                    edit.Type(text);
                     break;
                 case SignaturePad.SignaturePadView pad:
                     pad.Sign(text);
@@ -613,6 +612,8 @@ namespace Android.App
                 throw new ArgumentNullException(nameof(view));
             if (!view.IsShown)
                 throw new InvalidOperationException(view + " is not on the screen");
+            if (!view.Enabled)
+                throw new InvalidOperationException(view + " is disabled");
         }
 
         #endregion
