@@ -156,9 +156,9 @@ namespace SyraRix.Tests
             using (var phone = SignedIn(server, 1280))
             {
                 Run(phone, "tap Calculator", "pick spPlans IRP", "tap txtCreateIRPApp", "tap Yes", "tap Proceed", "tap Yes",
-                    "pick dialog " + Saved + " Completed: 11/20/2026 10:15:00 AM",
-                    "tap Coverage", "type textbox#1 N1853", "type textbox#2 25", "type textbox#3 11", "pick spinner Monthly",
-                    "tap Beneficiary", "type firstName Luis", "type lastName Diaz", "type textbox Hijo");
+                    "pick dialog " + Saved + " Completed: 11/20/2026 10:15:00 AM");
+                Assert.Contains("TextView \"IRP\"\n  TextView \"INS-M-N-30\"\n  TextView \"25\"\n  TextView \"$11.25\"", phone.Do("tap Coverage"));
+                Run(phone, "pick spinner Monthly", "tap Beneficiary", "type firstName Luis", "type lastName Diaz", "type textbox Hijo");
                 Assert.Contains("FINISH_BUTTON Button \"Finish\" (disabled)", phone.Do("tap Form Review"));
 
                 Run(phone, "tap Proposed Insured Signature", "tap form_control_disclaimer_expandCollapseText", "tap form_control_sentence_checkbox", "tap signature_display");
