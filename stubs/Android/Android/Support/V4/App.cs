@@ -560,96 +560,44 @@ namespace Android.Support.V4.App
         }
     }
 
-    // Loaders run while their activity or fragment is started; each finished load reaches the callbacks.
+    // The framework's loader manager runs the support loaders; the support callbacks are handed on to it.
     internal sealed class SupportLoaderManager : LoaderManager
     {
-        private sealed class Info
-        {
-            public Loader Loader;
-            public ILoaderCallbacks Callbacks;
-            public bool HaveData;
-            public Java.Lang.Object Data;
-        }
-
-        private readonly Dictionary<int, Info> _loaders = new Dictionary<int, Info>();
-        private bool _started;
+        private readonly Android.App.FrameworkLoaderManager _loaders;
 
         public SupportLoaderManager(bool started)
         {
-            _started = started;
+            _loaders = new Android.App.FrameworkLoaderManager(started);
         }
 
-        public override Loader InitLoader(int id, Bundle args, ILoaderCallbacks callback)
+        public override Loader InitLoader(int id, Bundle args, ILoaderCallbacks callback) => (Loader)_loaders.InitLoader(id, args, new Callbacks(callback));
+
+        public override Loader RestartLoader(int id, Bundle args, ILoaderCallbacks callback) => (Loader)_loaders.RestartLoader(id, args, new Callbacks(callback));
+
+        public override void DestroyLoader(int id) => _loaders.DestroyLoader(id);
+
+        public override Loader GetLoader(int id) => (Loader)_loaders.GetLoader(id);
+
+        public void DoStart() => _loaders.DoStart();
+
+        public void DoStop() => _loaders.DoStop();
+
+        public void DoDestroy() => _loaders.DoDestroy();
+
+        private sealed class Callbacks : Java.Lang.Object, Android.App.LoaderManager.ILoaderCallbacks
         {
-            if (_loaders.TryGetValue(id, out var existing))
+            private readonly ILoaderCallbacks _callbacks;
+
+            public Callbacks(ILoaderCallbacks callbacks)
             {
-                existing.Callbacks = callback;
-                if (existing.HaveData && _started)
-                    callback.OnLoadFinished(existing.Loader, existing.Data);
-                return existing.Loader;
+                _callbacks = callbacks;
             }
-            return Create(id, args, callback);
-        }
 
-        public override Loader RestartLoader(int id, Bundle args, ILoaderCallbacks callback)
-        {
-            DestroyLoader(id);
-            return Create(id, args, callback);
-        }
+            public Android.Content.Loader OnCreateLoader(int id, Bundle args) => _callbacks.OnCreateLoader(id, args);
 
-        private Loader Create(int id, Bundle args, ILoaderCallbacks callback)
-        {
-            var loader = callback.OnCreateLoader(id, args) ?? throw new Java.Lang.IllegalArgumentException("Object returned from onCreateLoader must not be null");
-            var info = new Info { Loader = loader, Callbacks = callback };
-            _loaders[id] = info;
-            loader.RegisterListener(id, (l, data) =>
-            {
-                info.HaveData = true;
-                info.Data = data;
-                if (_started)
-                    info.Callbacks.OnLoadFinished(l, data);
-            });
-            if (_started)
-                loader.StartLoading();
-            return loader;
-        }
+            public void OnLoadFinished(Android.Content.Loader loader, Java.Lang.Object data) => _callbacks.OnLoadFinished((Loader)loader, data);
 
-        public override void DestroyLoader(int id)
-        {
-            if (!_loaders.TryGetValue(id, out var info))
-                return;
-            _loaders.Remove(id);
-            if (info.HaveData)
-                info.Callbacks.OnLoaderReset(info.Loader);
-            info.Loader.UnregisterListener();
-            info.Loader.Reset();
-        }
-
-        public override Loader GetLoader(int id) => _loaders.TryGetValue(id, out var info) ? info.Loader : null;
-
-        public void DoStart()
-        {
-            if (_started)
-                return;
-            _started = true;
-            foreach (var info in _loaders.Values.ToList())
-                if (!info.Loader.IsStarted)
-                    info.Loader.StartLoading();
-        }
-
-        public void DoStop()
-        {
-            if (!_started)
-                return;
-            _started = false;
-            foreach (var info in _loaders.Values.ToList())
-                info.Loader.StopLoading();
-        }
-
-        public void DoDestroy()
-        {
-            foreach (var id in _loaders.Keys.ToList())
-                DestroyLoader(id);
+            public void OnLoaderReset(Android.Content.Loader loader) => _callbacks.OnLoaderReset((Loader)loader);
         }
     }
 }

@@ -5,105 +5,12 @@ using Android.Database;
 
 namespace Android.Support.V4.Content
 {
-    public class Loader : Java.Lang.Object
+    // A support loader runs as a framework loader does, so one loader manager serves both.
+    public class Loader : Android.Content.Loader
     {
-        private Action<Loader, Java.Lang.Object> _listener;
-        private bool _contentChanged;
-
-        public Loader(Context context)
-        {
-            Context = context?.ApplicationContext ?? context;
-        }
-
-        public Context Context { get; }
-
-        public int Id { get; private set; }
-
-        public bool IsStarted { get; private set; }
-
-        public bool IsAbandoned { get; private set; }
-
-        public bool IsReset { get; private set; } = true;
-
-        internal void RegisterListener(int id, Action<Loader, Java.Lang.Object> listener)
-        {
-            Id = id;
-            _listener = listener;
-        }
-
-        internal void UnregisterListener() => _listener = null;
-
-        public void StartLoading()
-        {
-            IsStarted = true;
-            IsReset = false;
-            IsAbandoned = false;
-            OnStartLoading();
-        }
-
-        protected virtual void OnStartLoading()
+        public Loader(Context context) : base(context)
         {
         }
-
-        public bool CancelLoad() => OnCancelLoad();
-
-        protected virtual bool OnCancelLoad() => false;
-
-        public void ForceLoad() => OnForceLoad();
-
-        protected virtual void OnForceLoad()
-        {
-        }
-
-        public void StopLoading()
-        {
-            IsStarted = false;
-            OnStopLoading();
-        }
-
-        protected virtual void OnStopLoading()
-        {
-        }
-
-        public void Abandon()
-        {
-            IsAbandoned = true;
-            OnAbandon();
-        }
-
-        protected virtual void OnAbandon()
-        {
-        }
-
-        public void Reset()
-        {
-            OnReset();
-            IsReset = true;
-            IsStarted = false;
-            IsAbandoned = false;
-            _contentChanged = false;
-        }
-
-        protected virtual void OnReset()
-        {
-        }
-
-        public bool TakeContentChanged()
-        {
-            var changed = _contentChanged;
-            _contentChanged = false;
-            return changed;
-        }
-
-        public virtual void OnContentChanged()
-        {
-            if (IsStarted)
-                ForceLoad();
-            else
-                _contentChanged = true;
-        }
-
-        public virtual void DeliverResult(Java.Lang.Object data) => _listener?.Invoke(this, data);
     }
 
     // LoadInBackground runs from the UI queue (one load at a time); a cancelled load hands its result to OnCanceled.
