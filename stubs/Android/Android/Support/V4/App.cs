@@ -175,10 +175,11 @@ namespace Android.Support.V4.App
         public override string ToString() => GetType().Name + (_record.Tag == null ? "" : " " + _record.Tag);
     }
 
-    // Shows its dialog while started; dismissing the dialog removes the fragment.
+    // Shows its dialog while started; dismissing the dialog removes the fragment, or pops the back-stack entry that showed it.
     public class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
     {
         private bool _dismissed = true;
+        private int _backStackId = -1;
         private bool _viewDestroyed;
 
         public virtual Dialog Dialog { get; private set; }
@@ -201,7 +202,7 @@ namespace Android.Support.V4.App
         {
             _dismissed = false;
             transaction.Add(this, tag);
-            return transaction.Commit();
+            return _backStackId = transaction.Commit();
         }
 
         public virtual void Dismiss() => DismissInternal();
@@ -215,7 +216,9 @@ namespace Android.Support.V4.App
             _dismissed = true;
             Dialog?.Dismiss();
             _viewDestroyed = true;
-            if (FragmentManager is FragmentManager manager)
+            if (_backStackId >= 0)
+                FragmentManager?.Engine.PopBackStack(_backStackId);
+            else if (FragmentManager is FragmentManager manager)
                 manager.BeginTransaction().Remove(this).CommitAllowingStateLoss();
         }
 
