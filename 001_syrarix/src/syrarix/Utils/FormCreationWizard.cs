@@ -127,7 +127,6 @@ namespace SyraRix.Utils
 				if (needsConsentPage) formNumbers.Add(CONSENT_FORM_NUMBER);
 
 				JsonObject form = MergeForms(formNumbers);
-				CreateBlankForm(form.ToString(), string.Join(",", formNumbers));
 				ShowReplacementQuestionDialog(form.ToString(), string.Join(",", formNumbers));
 			};
 
@@ -167,6 +166,7 @@ namespace SyraRix.Utils
 				.SetMessage(Resource.String.replacementDialog_message)
 				.SetPositiveButton(Resource.String.wizardDialog_policyHolder_button_positive, (s,e) =>
 				{
+					CreateBlankForm(mergedForms, commaSeperatedFormNumbers);
 					ShowImportDialog(mergedForms, commaSeperatedFormNumbers, false);
 				})
 				.SetNegativeButton(Resource.String.wizardDialog_policyHolder_button_negative, (s,e) =>
