@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Json;
 using Android.App;
 using Android.Content;
@@ -178,6 +179,54 @@ namespace SyraRix.Tests
                 Assert.Equal("EA01", Form("status = 3", "esign"));
                 var signature = (string)JsonValue.Parse(Form("status = 3"))["data"]["primary_insured_signature"]["value"];
                 Assert.Equal("iVBORw0KGgo", signature.Substring(0, 11));
+            }
+        }
+
+        static string Day(int months) => System.DateTime.Now.AddMonths(months).ToString("yyyy-MM-dd");
+
+        [Fact]
+        public void AnAutoLiabilityApplicationFromTheMenuCollectsItsFirstInstallmentAndAnExpiryItCannotSplitCreatesNone()
+        {
+            using (var server = new CompanyServer())
+            using (var phone = SignedIn(server))
+            {
+                var opened = Run(phone, "tap Electronic Forms", "menu Auto Liability Application");
+                Assert.Contains("PersonalVehicle RadioButton \"Privado\" [x]", opened);
+                Assert.Contains("PolicyExpirationButton Button \"" + System.DateTime.Now.AddMonths(2).ToString("MM/yyyy") + "\"", opened);
+                Assert.Contains("AutoLiabilityPremiumDue TextView \"$99.00\"", opened);
+
+                Run(phone, "tap PolicyExpirationButton", "type android:datepicker " + Day(13));
+                var invalid = phone.Do("tap OK");
+                Assert.Contains("toast: Expiration date is invalid.", invalid);
+                Assert.Contains("AutoLiabilityPremiumDue TextView \"$0.00\"", invalid);
+                Assert.DoesNotContain("-- dialog", phone.Do("tap Create"));
+
+                var quote = Run(phone, "menu Auto Liability Application", "tap CommercialVehicle", "tap PolicyExpirationButton",
+                    "type android:datepicker " + Day(5), "tap OK", "pick AL_NumInstallmentSelection 2");
+                Assert.Contains("AL_NumInstallmentSelection Spinner = \"3\" of 4", quote);
+                Assert.Contains("AutoLiabilityPremiumDue TextView \"$49.34\"", quote);
+                Assert.Contains("AutoLiabilityLastPayment TextView \"" + System.DateTime.Now.AddMonths(2).ToShortDateString() + "\"", quote);
+
+                Run(phone, "tap Create", "tap Yes", "tap Proceed", "tap Yes", "pick dialog Auto Liability Policy Blank",
+                    "type firstName Ana", "type lastName Rivera", "type textbox#1 123456789", "tap form_control_sex_options_female",
+                    "type textbox#2 7875551234", "type EDIT_URB_POBOXHCRR Las Lomas", "type EDIT_NUMBERSTREET 12 Calle 3",
+                    "type EDIT_CITY San Juan", "type EDIT_ZIP 00921", "type EDIT_COUNTRY PR", "tap Vehicle",
+                    "type textbox#1 Toyota", "type textbox#2 Corolla", "type textbox#3 2018", "type textbox#4 ABC123", "type textbox#5 VIN123",
+                    "tap Proposed Insured Signature", "tap form_control_disclaimer_expandCollapseText", "tap form_control_sentence_checkbox",
+                    "tap signature_display", "type SignaturePadView Ana Rivera", "tap OK", "tap Form Review");
+                Assert.Contains("EA01", phone.Do("tap Finish"));
+
+                var collect = phone.Do("tap OK");
+                Assert.Contains("other_detail_premium EditText \"49.34\"", collect);
+                Assert.Contains("other_detail_months Spinner = \"1\" of 12 (disabled)", collect);
+                Assert.Contains("other_detail_type Spinner = \"SRO Nuevo Negocio\"", collect);
+                var data = JsonValue.Parse(Form("esign = 'EA01'"))["data"];
+                Assert.Equal(new[] { "VCU", "148", "49.34", "3", "true", "SRO-N" },
+                    new[] { "plan", "premium", "premium_to_collect", "installments", "policy_holder_is_owner", "collection_type" }
+                        .Select(key => data[key].JsonType == JsonType.String ? (string)data[key] : data[key].ToString()));
+
+                Run(phone, "tap other_detail_image_1", "tap Save", "tap Yes", "back");
+                Assert.Contains("3: SRO New Business $49.34", phone.Do("tap Recon"));
             }
         }
 

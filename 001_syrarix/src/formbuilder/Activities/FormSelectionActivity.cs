@@ -4,6 +4,14 @@ using Android.Views;
 using formbuilder.adapters;
 using Android.Support.V4.View;
 using ViewPagerIndicator;
+using System.Collections.Generic;
+using System.Json;
+using IxbeRo.Domain;
+using PelvoFen;
+using PelvoFen.Domain.Calculator;
+using SyraRix.Activities;
+using SyraRix.Activities.Phone;
+using SyraRix.extensions;
 
 namespace formbuilder.Activities
 {
@@ -52,6 +60,58 @@ namespace formbuilder.Activities
             // The listener is registered on the indicator because the indicator has been attached
             // to the pager with SetViewPager.
             this.indicator.SetOnPageChangeListener(this);
+        }
+
+        public override bool OnCreateOptionsMenu(IMenu menu)
+        {
+            MenuInflater.Inflate(Resource.Menu.form_selection_menu, menu);
+            return true;
+        }
+
+        /// <summary>
+        /// The auto liability item opens the coverage, expiry and installments view in a dialog
+        /// whose Create hands them on to the form creation wizard.
+        /// </summary>
+        public override bool OnOptionsItemSelected(IMenuItem item)
+        {
+            if (item.ItemId != Resource.Id.form_selection_menu_auto_liability)
+                return base.OnOptionsItemSelected(item);
+            var view = (AutoLiabilityAppCreationView)LayoutInflater.Inflate(Resource.Layout.auto_liability_app_creation, null);
+            new AlertDialog.Builder(this)
+                .SetTitle(EApplicationForm.VehicleApplicantForm.Name)
+                .SetView(view)
+                .SetPositiveButton("Create", (s, e) => CreateAutoLiabilityApplication(view))
+                .SetNegativeButton("Cancel", (s, e) => { })
+                .Show();
+            return true;
+        }
+
+        /// <summary>
+        /// Passes the picks on as the calculator's quotes pass theirs; the premium to collect is
+        /// the premium due per installment that the view shows. Zero installments, the view's mark
+        /// of an invalid expiry, creates nothing.
+        /// </summary>
+        private void CreateAutoLiabilityApplication(AutoLiabilityAppCreationView view)
+        {
+            if (view.Installments == 0)
+                return;
+            var policy = view.SelectedPolicy;
+            var content = new JsonObject();
+            new FormDataBuilder(content)
+                .addPlan(policy.PlanCode)
+                .addPlanName(policy.Name)
+                .setPremium(policy.Price)
+                .setPremiumToCollect((policy.Price / view.Installments).Ceiling())
+                .setInstallments(view.Installments)
+                .setNewUsed(policy.PlanCode.Substring(2, 1))
+                .setPersonalCommercial(policy.PlanCode.Substring(1, 1))
+                .setPolicyHolderIsOwner(!view.RequiresOwnerInfo)
+                .setCollectionType(CollectionType.SroNewBusiness.Code);
+            FormCreationActivity.With(this)
+                .WithData(content.ToString())
+                .WithName(EApplicationForm.VehicleApplicantForm.Name)
+                .WithForms(new List<ApplicableForm> { ApplicableForm.GetRequiredForm(EApplicationForm.VehicleApplicantForm) })
+                .Show();
         }
 
         /// <summary>

@@ -232,6 +232,7 @@ namespace SyraRix.Activities
 				// The list stays empty and Installments is 0, so UpdateCalculations shows a zero
 				// premium.
 				Installments = 0;
+				UpdateCalculations();
 				Toast.MakeText(Application.Context, "Expiration date is invalid.", ToastLength.Long).Show();
 			}
 

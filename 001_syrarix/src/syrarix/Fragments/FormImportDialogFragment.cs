@@ -83,9 +83,10 @@ namespace SyraRix.Fragments
             JsonValue dataToBeCopied = formToBeCopied.Get (ARG_DATA, new JsonObject ());
             JsonValue newFormData = System.Json.JsonValue.Parse (Arguments.GetString (ARG_DATA))[ARG_DATA];
             // "Current" is the premium of the form being copied; the "spaj" premium comes from the
-            // new form's own data. A missing premium counts as "0.0".
+            // new form's own data, its premium to collect where the quote set one (an installment
+            // of an auto liability policy), else its premium. A missing premium counts as "0.0".
             decimal currentPremiumAmount = getAmountFrom((string)dataToBeCopied.Get("premium", "0.0"));
-            decimal spajPremiumAmount = getAmountFrom((string)newFormData.Get("premium", "0.0"));
+            decimal spajPremiumAmount = getAmountFrom((string)newFormData.Get("premium_to_collect", newFormData.Get("premium", "0.0")));
             
             JsonObject mergedFormData = new JsonObject();
             // Every element id across all controls of the new form. Elements without an id give
