@@ -11,7 +11,6 @@ using PelvoFen;
 using PelvoFen.Domain.Calculator;
 using SyraRix.Activities;
 using SyraRix.Activities.Phone;
-using SyraRix.extensions;
 
 namespace formbuilder.Activities
 {
@@ -88,8 +87,8 @@ namespace formbuilder.Activities
 
         /// <summary>
         /// Passes the picks on as the calculator's quotes pass theirs; the premium to collect is
-        /// the premium due per installment that the view shows. Zero installments, the view's mark
-        /// of an invalid expiry, creates nothing.
+        /// the premium due per installment. Zero installments, the view's mark of an invalid
+        /// expiry, creates nothing.
         /// </summary>
         private void CreateAutoLiabilityApplication(AutoLiabilityAppCreationView view)
         {
@@ -101,7 +100,7 @@ namespace formbuilder.Activities
                 .addPlan(policy.PlanCode)
                 .addPlanName(policy.Name)
                 .setPremium(policy.Price)
-                .setPremiumToCollect((policy.Price / view.Installments).Ceiling())
+                .setPremiumToCollect(view.PremiumPerInstallment)
                 .setInstallments(view.Installments)
                 .setNewUsed(policy.PlanCode.Substring(2, 1))
                 .setPersonalCommercial(policy.PlanCode.Substring(1, 1))

@@ -29,6 +29,10 @@ namespace SyraRix.Activities
 		public AutoLiabilityPolicy SelectedPolicy { get; private set; }
 		public int Installments { get; private set; }
 		public bool RequiresOwnerInfo { get; private set; }
+		/// <summary>
+		/// The premium due per installment; Installments must not be 0.
+		/// </summary>
+		public decimal PremiumPerInstallment => (SelectedPolicy.Price / Installments).Ceiling();
 
 		private RadioButton _selectedButton;
 
@@ -147,7 +151,7 @@ namespace SyraRix.Activities
 		void UpdateCalculations()
 		{
 			if (Installments != 0) {
-				PremiumDue.Text = (SelectedPolicy.Price / Installments).Ceiling().FormatCurrency();
+				PremiumDue.Text = PremiumPerInstallment.FormatCurrency();
 				LastPayment.Text = DateTime.Now.AddMonths(Installments - 1).ToShortDateString();
 			} else {
 				PremiumDue.Text = (0).FormatCurrency();
