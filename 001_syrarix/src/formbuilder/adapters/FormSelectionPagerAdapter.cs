@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using Android.Support.V4.App;
+using Android.Views;
 using formbuilder.Fragments;
 using ViewPagerIndicator;
 
@@ -49,6 +51,7 @@ namespace formbuilder.adapters
         /// </summary>
         private FormCategory[] formCategories;
         private FragmentManager fragmentManager;
+        private readonly Dictionary<int, FormListFragment> registeredFragments = new Dictionary<int, FormListFragment>();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="FormSelectionPagerAdapter"/> class.
@@ -71,9 +74,23 @@ namespace formbuilder.adapters
         /// <returns>The current fragment instance</returns>
         public FormListFragment GetFragment(int position)
         {
-            // Returns null if no fragment is found under that tag, or if the one found is not a
+            // Returns null if no fragment is registered at that position, or if the one found is not a
             // FormListFragment.
-            return this.fragmentManager.FindFragmentByTag("android:switcher:" + Resource.Id.pager + ":" + position) as FormListFragment;
+            FormListFragment fragment;
+            return this.registeredFragments.TryGetValue(position, out fragment) ? fragment : null;
+        }
+
+        public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
+        {
+            var item = base.InstantiateItem(container, position);
+            this.registeredFragments[position] = item as FormListFragment;
+            return item;
+        }
+
+        public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
+        {
+            this.registeredFragments.Remove(position);
+            base.DestroyItem(container, position, @object);
         }
 
         /// <summary>
