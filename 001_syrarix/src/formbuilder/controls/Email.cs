@@ -7,7 +7,7 @@ namespace formbuilder.controls
 {
     public class Email : TextControl
     {
-        private const string VALID_EMAIL_REGEX = "^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,3})+)$";
+        private const string VALID_EMAIL_REGEX = "^([\\w\\.\\-\\+]+)@([\\w\\-]+)((\\.(\\w){2,})+)$";
 
         public Email(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
