@@ -43,9 +43,8 @@ namespace formbuilder.controls
             lastName.AfterTextChanged += new EventHandler<AfterTextChangedEventArgs>((s, e) => OnDataEntered(e));
             mothersLastName.AfterTextChanged += new EventHandler<AfterTextChangedEventArgs>((s, e) => OnDataEntered(e));
 
-            // This replaces the whole input type with just the caps flag instead of adding the
-            // flag to an existing class.
-            firstName.InputType = initial.InputType = lastName.InputType = mothersLastName.InputType = Android.Text.InputTypes.TextFlagCapCharacters;
+            // This sets the whole input type to the text class together with the caps flag.
+            firstName.InputType = initial.InputType = lastName.InputType = mothersLastName.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagCapCharacters;
             SetupForm();
         }
 
