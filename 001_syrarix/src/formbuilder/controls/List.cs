@@ -86,7 +86,7 @@ namespace formbuilder.controls
         private bool HasCorrectNumberOfItems()
         {
             // ChildCount includes the blank trailing row, so minItems 2 needs three rows in total.
-            return container.ChildCount > minItems && container.ChildCount <= maxItems;
+            return container.ChildCount > minItems && container.ChildCount - 1 <= maxItems;
         }
 
         private ValidationResult ValidateItemsInListWithErrorMessages()
@@ -236,7 +236,7 @@ namespace formbuilder.controls
                 Dictionary<string, JsonValue> jsonItem = new Dictionary<string, JsonValue>();
                 for (int c = 0; c < itemContainer.ChildCount; c++)
                 {
-                    var key = itemContainer.GetChildAt(c).Tag.ToString();
+                    var key = itemContainer.GetChildAt(c).Tag?.ToString();
                     // Children with an empty tag are left out of the row object.
                     if (!string.IsNullOrEmpty(key))
                     {
