@@ -261,7 +261,8 @@ namespace formbuilder.controls
                 using (PageRepository pageRepository = TinyIoCContainer.Current.Resolve<PageRepository>())
                 {
                     // The text is trimmed before conversion, so " 12 " looks up page 12.
-                    PrimaryPolicyPage policyPage = pageRepository.GetPrimaryPolicyPage(Convert.ToInt32(this.PageNumber.Text.Trim()), this.AgentId);
+                    int pageNumber;
+                    PrimaryPolicyPage policyPage = int.TryParse(this.PageNumber.Text.Trim(), out pageNumber) ? pageRepository.GetPrimaryPolicyPage(pageNumber, this.AgentId) : null;
                     this.FillPageInfo(policyPage);
                 }
             }
