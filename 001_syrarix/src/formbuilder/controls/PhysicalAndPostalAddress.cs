@@ -181,7 +181,7 @@ namespace formbuilder.controls
             zip2.AfterTextChanged += (s, e) => OnDataEntered(e);
             country2.AfterTextChanged += (s, e) => OnDataEntered(e);
 
-            // One flag value is assigned to all text fields except the zips, which keep their
+            // One input type value is assigned to all text fields except the zips, which keep their
             // layout input type.
             streetNumber1.InputType =
                 city1.InputType =
@@ -190,7 +190,7 @@ namespace formbuilder.controls
                         streetNumber2.InputType =
                             city2.InputType =
                                 country2.InputType =
-                                    poBox2.InputType = Android.Text.InputTypes.TextFlagCapCharacters;
+                                    poBox2.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagCapCharacters;
         }
 
         private void ConfigureLabelsAndAddressType(JsonValue json)
