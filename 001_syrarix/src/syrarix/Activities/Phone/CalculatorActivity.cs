@@ -515,8 +515,8 @@ namespace SyraRix.Activities.Phone
 
 				try	{ date = DateTime.Parse(((TextView)(Button)FindViewById(btnSelected)).Text);
 				} catch { 
-					// Fallback date subtracts one from the month, which throws in January.
-					date = new DateTime (DateTime.Today.Year - 30, DateTime.Today.Month - 1, DateTime.Today.Day);
+					// Fallback date is thirty years and one month before today.
+					date = DateTime.Today.AddYears (-30).AddMonths (-1);
 				}
 
 				// DatePickerDialog expects a zero-based month, so date.Month here is one month
@@ -535,7 +535,7 @@ namespace SyraRix.Activities.Phone
 
 				try	{ date = DateTime.Parse(((TextView)(Button)FindViewById(btnSelected)).Text);
 				} catch { 
-					date = new DateTime (DateTime.Today.Year - 30, DateTime.Today.Month - 1, DateTime.Today.Day);
+					date = DateTime.Today.AddYears (-30).AddMonths (-1);
 				}
 
 				((DatePickerDialog)dialog).UpdateDate(date.Year,date.Month - 1,date.Day);
