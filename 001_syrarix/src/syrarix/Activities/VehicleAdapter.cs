@@ -31,7 +31,7 @@ namespace SyraRix.Activities
         private const int NotExpanded = -1;
 
         public List<VehicleDto> Items { get; private set; }
-        public int ExpandedPosition { get; private set; }
+        public int ExpandedPosition { get; private set; } = NotExpanded;
 
         public VehicleAdapter(List<VehicleDto> items)
         {
