@@ -40,7 +40,7 @@ namespace SyraRix.Bundlers
             _intent.PutExtra("Policy.NewDLPMult", options.NewDLPMult);
             _intent.PutExtra("Policy.OrigDLPMult", options.OrigDLPMult);
             _intent.PutExtra("Policy.PageID", options.PageID);
-            _intent.PutExtra("Policy.PayDay", options.PayDay);
+            _intent.PutExtra("Policy.PayDay", (sbyte)options.PayDay);
             _intent.PutExtra("Policy.PDUpdated", options.PDUpdated);
             _intent.PutExtra("Policy.FaceAmount", options.FaceAmount.Amount);
         }
