@@ -124,14 +124,14 @@ namespace SyraRix.Utils.ViewMapper
                     var current = view.Adapter.GetItem (view.SelectedItemPosition);
                     if (!EqualsOrBothNull(target, current))
                     {
-                        var targetPosition = adapter.GetPosition (target);
+                        var targetPosition = (adapter ?? (ArrayAdapter<T>)view.Adapter).GetPosition (target);
                         view.SetSelection(targetPosition);
                     }
                 },
                 MapToValueAct = () =>
                 {
                      Log.Info("renrelio", "inside MapToValueAct v.SelectedItemPosition = {0}", view.SelectedItemPosition);
-                     var current = adapter.GetItem (view.SelectedItemPosition);
+                     var current = (adapter ?? (ArrayAdapter<T>)view.Adapter).GetItem (view.SelectedItemPosition);
                      if (!EqualsOrBothNull (getFromModel (), current))
                      {
                          setOnModel (current);
