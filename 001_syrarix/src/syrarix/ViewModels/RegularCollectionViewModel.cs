@@ -115,8 +115,7 @@ namespace SyraRix.ViewModels
             _payEntirePrem = true;
             _months = 1;
 
-            // PrimaryPolicyViewModel throws rather than returning null when no policy is selected,
-            // because First has no match.
+            // PrimaryPolicyViewModel returns null when no policy is selected.
             if (PrimaryPolicyViewModel != null)
             {
                 _nonCashHelper.SetupThreeNonCashOptions(PrimaryPolicyViewModel.NonCashOptions);
@@ -136,7 +135,7 @@ namespace SyraRix.ViewModels
                 if (_primaryViewModel == null)
                 {
                     _primaryViewModel = _policyViewModels.FirstOrDefault(pvm => pvm.Policy.IsPage && pvm.Selected)
-                                        ?? _policyViewModels.First(x => x.Selected);
+                                        ?? _policyViewModels.FirstOrDefault(x => x.Selected);
                 }
                 return _primaryViewModel;
             }
@@ -291,12 +290,13 @@ namespace SyraRix.ViewModels
                     this.UpdateValuesAndPublishUIRefeshRequest();
                 }
             }
-            // The getter runs SetupThreeNonCashOptions on the primary policy's list before handing
-            // it out.
+            // The getter runs SetupThreeNonCashOptions on the primary policy's list, or on a new
+            // one when no policy is selected, before handing it out.
             get
             {
-                _nonCashHelper.SetupThreeNonCashOptions(this.PrimaryPolicyViewModel.NonCashOptions);
-                return this.PrimaryPolicyViewModel.NonCashOptions;
+                var options = this.PrimaryPolicyViewModel != null ? this.PrimaryPolicyViewModel.NonCashOptions : new List<NonCashOption>();
+                _nonCashHelper.SetupThreeNonCashOptions(options);
+                return options;
             }
         }
 
@@ -307,6 +307,10 @@ namespace SyraRix.ViewModels
 
         Money GetPageNonCashTotal()
         {
+            if (this.PrimaryPolicyViewModel == null)
+            {
+                return new Money(0);
+            }
             return _nonCashHelper.GetNonCashTotal(new List<NonCashOption>[] { this.PrimaryPolicyViewModel.NonCashOptions });
         }
 
