@@ -38,7 +38,7 @@ namespace syrarix.controls
             TextBox = FindViewById<EditText>(Resource.Id.textbox);
 			// The keyboard flag only suggests capitals, so pasted or lower-case text is
 			// upper-cased again in Import and AsJson.
-			TextBox.InputType = InputTypes.TextFlagCapCharacters;
+			TextBox.InputType = InputTypes.ClassText | InputTypes.TextFlagCapCharacters;
         }
 
 
