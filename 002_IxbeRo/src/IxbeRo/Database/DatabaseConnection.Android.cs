@@ -132,15 +132,16 @@ namespace IxbeRo.Database
 		/// </summary>
 		public string ConnectionString{
 			get{
-				// Caching happens only on the first read; when the regular file is missing an
-				// empty string comes back but the built string stays cached, so later reads return
-				// it even if the file is still missing.
+				// Caching happens only once the string is usable; when the regular file is missing
+				// an empty string comes back and nothing is cached.
 				if (_mConnectionString == null) {
 					string sourcePath;
-					GetConnectionString(_connectToTemp, out _mConnectionString, out sourcePath);
+					string builtConnectionString;
+					GetConnectionString(_connectToTemp, out builtConnectionString, out sourcePath);
 					if (!File.Exists(sourcePath) && !_connectToTemp) {
 						return string.Empty;
 					}
+					_mConnectionString = builtConnectionString;
 				}
 				
 				return _mConnectionString;
@@ -609,8 +610,8 @@ namespace IxbeRo.Database
 			var dt = GetData (query, paramList);
 			var result = new List<T>();
 			foreach (DataRow row in dt.Rows) {				
-				// Only the first column of each row is kept, and each value is cast directly to T.
-				result.Add( (T)row[0]);
+				// Only the first column of each row is kept, and each value is converted to T.
+				result.Add( (T)Convert.ChangeType(row[0], typeof(T)));
 			}
 			return result;
 		}
