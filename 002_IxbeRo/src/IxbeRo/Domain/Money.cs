@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace IxbeRo.Domain {
     /// <summary>
-    /// Holds both a rounded double and whole cents. Arithmetic goes through Amount as a float, then
+    /// Holds both a rounded double and whole cents. Arithmetic goes through the rounded double, then
     /// is rounded again to the penny.
     /// </summary>
     public struct Money : IEquatable<Money> {
@@ -98,23 +98,23 @@ namespace IxbeRo.Domain {
         }
 
         public Money Add(Money other) {
-            return new Money(Amount + other.Amount);
+            return new Money(roundedAmount + other.roundedAmount);
         }
 
         public Money Add(params Money[] monies){
-            return new Money(Amount + monies.Sum(money => money.Amount));
+            return new Money(roundedAmount + monies.Sum(money => money.roundedAmount));
         }
 
         public Money Substract(Money other){
-            return new Money(Amount - other.Amount);
+            return new Money(roundedAmount - other.roundedAmount);
         }
 
         public Money MultiplyBy(float multiplicationFactor){
-            return new Money(Amount * multiplicationFactor);
+            return new Money(roundedAmount * multiplicationFactor);
         }
 
         public Money MultiplyBy(double multiplicationFactor){
-            return MultiplyBy(Convert.ToSingle(multiplicationFactor));
+            return new Money(roundedAmount * multiplicationFactor);
         }
 
         public override int GetHashCode() {
