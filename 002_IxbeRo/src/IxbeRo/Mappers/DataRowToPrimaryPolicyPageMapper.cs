@@ -63,9 +63,9 @@ namespace IxbeRo.Mappers
             // Address
             Address address = _addressMapper.MapFrom(item);
 
-            // Names are trimmed before building the page, so a null first or last name value would
-            // throw here.
-            _newPrimaryPolicyPage = new PrimaryPolicyPage(pageNumber, agentNumber, policyNumber, firstName.Trim(), lastName.Trim(), address);
+            // Names are trimmed before building the page; a null first or last name value is passed
+            // on as null.
+            _newPrimaryPolicyPage = new PrimaryPolicyPage(pageNumber, agentNumber, policyNumber, firstName != null ? firstName.Trim() : null, lastName != null ? lastName.Trim() : null, address);
             return _newPrimaryPolicyPage;
         }
     }
