@@ -89,7 +89,7 @@ namespace IxbeRo.Mappers
             var balance = policyAmount - (paidAmount + pendingAmount);
 
             // When fully paid, the default Money is returned as "nothing due".
-            if (paidAmount >= (policyAmount + pendingAmount))
+            if ((paidAmount + pendingAmount) >= policyAmount)
             {
                 return default(Money);
             }
