@@ -639,11 +639,15 @@ namespace IxbeRo.Repositories
 			bool voidEntireTransactions = false;
          
             DateTime voidDateTime = DateTime.Now;            
-            // Cancel runs on this repository's Connection, not on the connection argument.
-            voidEntireTransactions = Cancel(transaction);
+            // The delete and the audit run on the connection argument.
+            IEnumerable<SqliteParameter> parameters;
+            string query = GetQueryForDeletingNonRegularTransaction(transaction, out parameters);
+            voidEntireTransactions = connection.ExecuteNonQueryIntResult(query, parameters.ToArray()) == 1;
             _logger.Info(string.Format("after Cancel(transactionToVoid) : {0}", voidEntireTransactions));
             if (voidEntireTransactions)
-                WriteauditRecord(transaction, voidDateTime, false);
+                new AuditRepository(connection).MakeAudit(transaction.AgentNumber,
+                    PrepareDescription(transaction, false),
+                    AuditRecord.AuditTypes.Cancel, voidDateTime);
             
             return voidEntireTransactions;
         }
