@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using Mono.Data;
 using Mono.Data.Sqlite;
 using IxbeRo.Database;
@@ -151,7 +152,7 @@ namespace IxbeRo.Repositories
                 // The total and the multiplier are written into the SQL text, while the DLP and
                 // agent go in as parameters. The DLP is passed as text, and a null minimum becomes
                 // an empty string.
-                query = string.Format(
+                query = string.Format(CultureInfo.InvariantCulture,
 @" Update Page 
 set TotCollection = {0}, 
 WorstDLP = @worstDLP, 
