@@ -71,9 +71,8 @@ namespace IxbeRo.Repositories
 
         /// <summary>
         /// Returns the regular collection for a policy, plan and date, or null when no row or more
-        /// than one row matches. The date is bound with DateTime.ToString(), which is
-        /// culture-dependent and is not the "s" format that Save writes, so the value must match
-        /// what is stored.
+        /// than one row matches. The date is bound in the "s" format that Save writes, so the
+        /// value must match what is stored.
         /// </summary>
         public Transaction GetTransactionFor(string policyNumber, string planNumber, DateTime transactionDate)
         {
@@ -92,7 +91,7 @@ namespace IxbeRo.Repositories
             {
                 new SqliteParameter("@PolicyNumber", policyNumber.Trim()),
                 new SqliteParameter("@PlanNumber", planNumber.Trim()),
-                new SqliteParameter("@TransactionDate", transactionDate.ToString())
+                new SqliteParameter("@TransactionDate", transactionDate.ToString("s"))
             };
 
             string query = queryBuilder.ToString();
@@ -341,9 +340,8 @@ namespace IxbeRo.Repositories
         {
             bool func_success = false;
             DateTime cancelDateTime = DateTime.Now;
-            // Cancel runs on the repository's own Connection, not on the connection parameter. The
-            // following policy update uses the parameter.
-            func_success = Cancel(transactionToVoid);
+            // The delete runs on the connection parameter, as does the following policy update.
+            func_success = (connection.ExecuteNonQueryIntResult(this.GetQueryForDeletingRegularTransaction(transactionToVoid)) == 1);
             _logger.Info(string.Format("after Cancel(transactionToVoid) : {0}", func_success));
             if (func_success)
             {
@@ -854,12 +852,11 @@ namespace IxbeRo.Repositories
                 where = string.Format("{0} And {1}",where, optionalMoreUploadWhere);
             }
 
-            // This join matches on policy number only, so a transaction can repeat for each policy
-            // sharing that number across plans or agents.
+            // This join matches on policy number, plan and agent, so each transaction appears once.
             string query = string.Format(@"select Transactions.*, Page.PageNumber as Page   
                             from Page 
                                 INNER JOIN Policy ON Page.PageID = Policy.PageID 
-                                INNER JOIN Transactions ON trim(Policy.PolicyNumber) = trim(Transactions.PolicyNumber) 
+                                INNER JOIN Transactions ON trim(Policy.PolicyNumber) = trim(Transactions.PolicyNumber) AND trim(Policy.PolicyPlan) = trim(Transactions.PolicyPlan) AND Policy.AgentNumber = Transactions.AgentNumber 
                             {0} 
                             Order By Transactions.AgentNumber, Page", where);
             
