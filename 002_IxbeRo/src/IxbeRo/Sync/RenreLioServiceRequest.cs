@@ -85,11 +85,15 @@ namespace IxbeRo.Sync
                 {
                     StringBuilder sb = new StringBuilder();
                     Console.WriteLine("Before Chunking : Total Memory: {0} MB", GC.GetTotalMemory(false) / 1000000L);
+                    var decoder = Encoding.UTF8.GetDecoder();
                     for (int i = 0 ; i < result.Length ; )
                     {
                         var maxNumberOfBytes = (i + chunkSize) > result.Length ? result.Length - i : chunkSize; 
 
-                        sb.Append(Encoding.UTF8.GetString(result, i,  maxNumberOfBytes));
+                        var flush = i + maxNumberOfBytes >= result.Length;
+                        var chars = new char[decoder.GetCharCount(result, i, maxNumberOfBytes, flush)];
+                        decoder.GetChars(result, i, maxNumberOfBytes, chars, 0, flush);
+                        sb.Append(chars);
                         Log.Info("renrelio", "added a chunk from {0} to {1}", i, maxNumberOfBytes);
 
                         i += chunkSize;
@@ -119,10 +123,10 @@ namespace IxbeRo.Sync
         {
 
             var postData = string.Join("&",
-                                       postItems.Select(item => item.Key + "=" + item.Value)
+                                       postItems.Select(item => WebUtility.UrlEncode(item.Key) + "=" + WebUtility.UrlEncode(item.Value))
                                            .ToArray());
 
-            var enc = new ASCIIEncoding();
+            var enc = new UTF8Encoding(false);
             byte[] sendBytes = enc.GetBytes(postData);
 
             webRequest.Method = "POST";
