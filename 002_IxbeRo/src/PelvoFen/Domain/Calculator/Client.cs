@@ -69,8 +69,8 @@ namespace PelvoFen.Domain.Calculator
                 }
 
 
-                // Spouse is read without a null check, so this throws when there is no spouse;
-                // check HasSpouse first.
+                // Without a spouse, the combined age is the primary's age.
+                if (!HasSpouse) { combinedAge = Primary.Age; return combinedAge; }
                 int ageOfSpouse = Spouse.Age;
 
                 //To implement the 3 years Intermediate age difference
