@@ -79,7 +79,7 @@ namespace PelvoFen.Domain.Calculator
             if (mbError)
             {
                 RollbackTransaction();
-                mSqlTransaction.Dispose();
+                if (mSqlTransaction != null) mSqlTransaction.Dispose();
                 mbError = false; // Reset error flag.
             }
             if (mSqlDataAdapter != null)
