@@ -58,10 +58,9 @@ namespace PelvoFen.Domain.Calculator
                     case "N":
                         age = insured.AgeAtNearestBDay;
                         break;
-                    // Method F falls back to the plain age here, while the SQL rules use
-                    // CombinedAge for F.
+                    // Method F uses the combined age, as the SQL rules do.
                     case "F":
-                        age = insured.Age;
+                        age = insured.CombinedAge;
                         break;
                 }
             }
@@ -502,9 +501,9 @@ namespace PelvoFen.Domain.Calculator
 
                 if (insured.PlanControlDescSelected.ToUpper().Equals("WHOLE LIFE") && insured.FaceValueSelected > 10000)
                 {
-                    // This overload and the one below filter on the unquoted number 1203, while
-                    // the overloads that return only rates use the text '01203'.
-                    strQuery.AppendFormat(" And pr.{0} = '{1}' ", PlanRateTable.Columns.ControlCode.Name, 1203);
+                    // This overload and the one below filter on the text '01203', as the
+                    // overloads that return only rates do.
+                    strQuery.AppendFormat(" And pr.{0} = '{1}' ", PlanRateTable.Columns.ControlCode.Name, "01203");
                 }
 
                 Connections dbConnect = new Connections(LocalCommon.DB_PATH_AND_NAME);
@@ -562,7 +561,7 @@ namespace PelvoFen.Domain.Calculator
 
                 if (insured.PlanControlDescSelected.ToUpper().Equals("WHOLE LIFE") && insured.FaceValueSelected > 10000)
                 {
-                    strQuery.AppendFormat(" And pr.{0} = '{1}' ", PlanRateTable.Columns.ControlCode.Name, 1203);
+                    strQuery.AppendFormat(" And pr.{0} = '{1}' ", PlanRateTable.Columns.ControlCode.Name, "01203");
                 }
 
                 Connections dbConnect = new Connections(LocalCommon.DB_PATH_AND_NAME);
