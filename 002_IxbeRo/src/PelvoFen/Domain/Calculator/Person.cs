@@ -339,7 +339,9 @@ namespace PelvoFen.Domain.Calculator
 						spouseAge = spouseAge - 3;
 
 					Person insuredSpouse = InsuredsList.Where(P => P.InsuredType == InsuredType.Primary).FirstOrDefault();
-					// A spouse whose list holds no primary causes a NullReferenceException here.
+					// A spouse whose list holds no primary gets 0.
+					if (insuredSpouse == null)
+						return 0;
 					insuredAge = insuredSpouse.Age;
 					if (insuredSpouse.GenderAbbr.ToUpper().Equals("F"))
 						insuredAge = insuredAge - 3;
