@@ -277,8 +277,9 @@ namespace PelvoFen.Domain.Calculator
 		bool findPayorBenefit()
 		{
             _payorBenefitFound = false;
+            _payorBenefitRate = 0.0m;
             // Age-keyed lookup of the rider rate by the child's and the primary's ages; with no
-            // row, the rate from an earlier lookup stays in the field.
+            // row, the rate in the field is zero.
             string criteria = string.Format ("Select * From PayorBenefit Where ChildAge = {0} And PayorAge = {1}",
                                              MyClient.Child.AgeAtNearestBDay, MyClient.Primary.AgeAtNearestBDay);
 		    var couldFind =  DBTransactions.getData (criteria, "Rate_20YrLife");   
