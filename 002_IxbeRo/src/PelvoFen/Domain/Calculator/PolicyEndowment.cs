@@ -278,7 +278,7 @@ namespace PelvoFen.Domain.Calculator
 
         private decimal getPBRate()
         {
-            if (HasPayorBenefit)
+            if (HasPayorBenefit && IsEligibleForPayorBenefit())
                 if (findPayorBenefit())
                     return DeathOnly ? _payorBenefitRate * DeathOnlyPercentage : _payorBenefitRate;
             return decimal.Zero;
@@ -297,7 +297,7 @@ namespace PelvoFen.Domain.Calculator
         }
         private decimal CalcPayorBenefit()
         {
-            if (HasPayorBenefit)
+            if (HasPayorBenefit && IsEligibleForPayorBenefit())
                 if (findPayorBenefit())
                     return (DeathOnly ? _payorBenefitRate * DeathOnlyPercentage : _payorBenefitRate) * (FaceValue / (decimal)Unit);
             return decimal.Zero;
@@ -305,7 +305,7 @@ namespace PelvoFen.Domain.Calculator
 
         private decimal CalcPayorBenefit(decimal Face)
         {
-            if (HasPayorBenefit)
+            if (HasPayorBenefit && IsEligibleForPayorBenefit())
                 if (findPayorBenefit())
                     return (DeathOnly ? _payorBenefitRate * DeathOnlyPercentage : _payorBenefitRate) * (Face / (decimal)Unit);
             return decimal.Zero;
@@ -336,7 +336,7 @@ namespace PelvoFen.Domain.Calculator
             s += "Face:" + "\t\t" + FaceValue.ToString("###,##0.00").PadLeft(10, ' ') + "\r\n";
             s += "Rate:" + "\t\t" + Rate.ToString("###,##0.00").PadLeft(10, ' ') + "\r\n";
 
-            if (HasPayorBenefit)
+            if (HasPayorBenefit && IsEligibleForPayorBenefit())
             {
                 s += "PB";
                 if (DeathOnly) s += "-2:" + "\t\t"; else s += "-1:" + "\t\t";
