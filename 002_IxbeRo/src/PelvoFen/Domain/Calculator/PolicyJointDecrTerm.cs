@@ -282,8 +282,12 @@ namespace PelvoFen.Domain.Calculator
                 int index = findTableEntry(this.MyClient, Term);
                 int myCombined = this.calcCombined();
                 // findTableEntry can return -1 when no row matches the couple's smoker status and
-                // term. In that case this indexing throws IndexOutOfRangeException, while ValidAge
+                // term. In that case the rider is reported as unavailable, just as ValidAge
                 // returns false.
+                if (index < 0)
+                {
+                    return false;
+                }
                 if (myCombined < lookupTable[index].minDPAge)
                 {
                     return false;
