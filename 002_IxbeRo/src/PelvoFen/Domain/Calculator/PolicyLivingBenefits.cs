@@ -46,9 +46,9 @@ namespace PelvoFen.Domain.Calculator
         public override List<Endorsement> Endorsements()
         {
             List<Endorsement> endorsements = base.Endorsements();
-            // A rider that is still at its default value adds no endorsement; any other value that
-            // is not ABR25 is treated as the 50% rider.
-            if (AcceleratedBenefitPlan != default(AcceleratedBenefitRider))
+            // The rider is always charged, so it always adds an endorsement; any value that is not
+            // ABR25, including the default, is treated as the 50% rider.
+            if (HasAcceleratedBenefit)
             {
                 EndorsementType endorsementType = AcceleratedBenefitPlan == AcceleratedBenefitRider.ABR25 ? EndorsementType.AcceleratedBenefit25 : EndorsementType.AcceleratedBenefit50;
                 endorsements.Add(new Endorsement.Builder(endorsementType).WithPremium(AcceleratedBenefitPremium).WithFaceAmount(FaceValue).Build());
@@ -415,9 +415,8 @@ namespace PelvoFen.Domain.Calculator
 
         protected virtual decimal adjustFaceValue()
         {
-            // The divisor here is 1000, not Unit, so this matches calcRate only while unit is
-            // 1000.
-            decimal fv = this.FaceValue/1000;
+            // The divisor here is Unit, so this matches calcRate for any unit.
+            decimal fv = this.FaceValue/this.Unit;
             return (Rate * fv);
         }
     }
