@@ -303,9 +303,9 @@ namespace PelvoFen.Domain.Calculator
 			Year10 = Year10 * Volume;
 			Decimal.TryParse(drs.Where(r => r[IxbeRo.CashValuesTable.Columns.Duration.Name].ToString() == "20").FirstOrDefault()[IxbeRo.CashValuesTable.Columns.CashValue.Name].ToString(), out Year20);
 			Year20 = Year20 * Volume;
-			// The age-65 value is the first row with a duration above 20, so it is missing when
-			// age 65 falls at or before year 20.
-			Decimal.TryParse(drs.Where(r => Convert.ToInt32(r[IxbeRo.CashValuesTable.Columns.Duration.Name].ToString()) > 20).FirstOrDefault()[IxbeRo.CashValuesTable.Columns.CashValue.Name].ToString(), out Year65);
+			// The age-65 value is the row whose duration reaches age 65, which may also be the
+			// year-20 row or an earlier one.
+			Decimal.TryParse(drs.Where(r => Convert.ToInt32(r[IxbeRo.CashValuesTable.Columns.Duration.Name].ToString()) == 65 - this.MyPerson.AgeAtNearestBDay).FirstOrDefault()[IxbeRo.CashValuesTable.Columns.CashValue.Name].ToString(), out Year65);
 			Year65 = Year65 * Volume;
 
 			temp = FormatCashValueString(withWithdrawal, Year5, Year10, Year20, Year65);
