@@ -8,12 +8,11 @@ namespace PelvoFen.Extensions
 	public static class CurrencyExtensions
 	{
 		/// <summary>
-		/// Rounds up to cents, for example 1.231 becomes 1.24. Binary doubles can push an exact
-		/// value up a cent.
+		/// Rounds up to cents, for example 1.231 becomes 1.24. Scaling is done in decimal so an
+		/// exact value is not pushed up a cent.
 		/// </summary>
 		public static double Ceiling (this double @this) {
-			@this *= 100;
-			@this = Math.Ceiling (@this);
+			@this = (double)Math.Ceiling ((decimal)@this * 100);
 			@this /= 100;
 			return @this;
 		}
