@@ -72,9 +72,9 @@ namespace formbuilder.controls {
             city.AfterTextChanged += (s, e) => OnDataEntered(e);
             zip.AfterTextChanged += (s, e) => OnDataEntered(e);
             country.AfterTextChanged += (s, e) => OnDataEntered(e);
-            // Capitalization flag alone, without the text class bit, so typed input is only
-            // suggested upper-case; saving upper-cases it anyway.
-            country.InputType = poBox.InputType = zip.InputType = city.InputType = streetNumber.InputType = Android.Text.InputTypes.TextFlagCapCharacters;
+            // The text class with the capitalization flag, so typed input is only suggested
+            // upper-case; saving upper-cases it anyway.
+            country.InputType = poBox.InputType = zip.InputType = city.InputType = streetNumber.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagCapCharacters;
         }
 
         public void DisplayErrorMessage(EditText field, IValidator<EditText> validator) {
