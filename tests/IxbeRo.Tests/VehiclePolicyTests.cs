@@ -25,6 +25,13 @@ namespace IxbeRo.Tests
 
                 AgentDatabase.Exec(db.Path_, "UPDATE Vehicle SET PaidAmount = 480 WHERE PolicyNumber = '7000301'");
                 Assert.Equal(15.0, Corolla(db).Premium.Amount, 2);
+                // What is paid and pending together covers the policy: nothing is due.
+                AgentDatabase.Exec(db.Path_, "UPDATE Vehicle SET PaidAmount = 500 WHERE PolicyNumber = '7000301'");
+                Assert.Equal(0.0, Corolla(db).Premium.Amount, 2);
+
+                // An instalment that is whole cents is not rounded up a cent.
+                AgentDatabase.Exec(db.Path_, "UPDATE Vehicle SET PolicyAmount = 300.48, PaidAmount = 0 WHERE PolicyNumber = '7000301'");
+                Assert.Equal(25.04, Corolla(db).Premium.Amount, 2);
 
                 AgentDatabase.Exec(db.Path_, "UPDATE Vehicle SET PaidAmount = 540 WHERE PolicyNumber = '7000301'; DELETE FROM OtherBusiness WHERE PolicyNumber = '7000301'");
                 Assert.Equal(0.0, Corolla(db).Premium.Amount, 2);

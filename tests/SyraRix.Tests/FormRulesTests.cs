@@ -59,6 +59,11 @@ namespace SyraRix.Tests
                 Assert.True(ValidWith(email, ""));
                 Assert.False(ValidWith(email, "ana@example"));
                 Assert.True(ValidWith(email, "ana.rivera@example.com"));
+                Assert.True(ValidWith(email, "ana.rivera+pr@correo.info"));
+                // The blank row that follows the filled ones does not count against the maximum.
+                var family = Control(@"{ ""type"": ""List"", ""id"": ""l"", ""maxItems"": 1, ""controls"": [ { ""type"": ""FullName"", ""id"": ""m"", ""required"": true } ] }");
+                Assert.True(ValidWith(family, "ANA", "", "RIVERA"));
+                Assert.False(ValidWith(family, "ANA", "", "RIVERA", "", "LUIS", "", "DIAZ"));
 
                 var age = Control(@"{ ""type"": ""Number"", ""id"": ""n"", ""min"": 16, ""max"": 64, ""required"": true }");
                 Assert.False(ValidWith(age, ""));
