@@ -513,7 +513,7 @@ namespace SyraRix.Activities.Phone
 			{
 				DateTime date;
 
-				try	{ date = DateTime.Parse(((TextView)(Button)FindViewById(btnSelected)).Text);
+				try	{ date = DateTime.Parse(((Button)FindViewById(btnSelected)).Text);
 				} catch { 
 					// Fallback date is thirty years and one month before today.
 					date = DateTime.Today.AddYears (-30).AddMonths (-1);
@@ -533,7 +533,7 @@ namespace SyraRix.Activities.Phone
 			{
 				DateTime date;
 
-				try	{ date = DateTime.Parse(((TextView)(Button)FindViewById(btnSelected)).Text);
+				try	{ date = DateTime.Parse(((Button)FindViewById(btnSelected)).Text);
 				} catch { 
 					date = DateTime.Today.AddYears (-30).AddMonths (-1);
 				}
