@@ -7,6 +7,7 @@ using Android.Widget;
 using formbuilder.repositories;
 using SyraRix.Activities.Phone;
 using SyraRix.Adapters;
+using SyraRix.Utils;
 using SyraRix.ViewModels;
 using IxbeRo.Domain;
 
@@ -87,7 +88,7 @@ namespace SyraRix
             newBizDetailIntent.PutExtra("TXN_ID", nonRegularTransaction.TransactionID);
             // OnStart runs again when the detail screen returns, which rebuilds the list with
             // fresh data.
-            StartActivityForResult(newBizDetailIntent, 99);
+            StartActivityForResult(newBizDetailIntent, IntentConstants.NewOtherDetailNavigator_RQST_CODE);
         }
 
         void setupListview(List<NonRegularTransaction> orphanNewBizCollections)

@@ -125,7 +125,7 @@ namespace SyraRix.Fragments
         {
             var cv = new ContentValues();
             cv.Put("json", json);
-            cv.Put("status", 2);
+            cv.Put("status", FormProvider.Constants.STATUS_IN_PROGRESS);
             cv.Put(ARG_NAME, Arguments.GetString(ARG_NAME));
             cv.Put("number", Arguments.GetString (ARG_COMMA_SEPERATED_FORM_NUMBERS));
             // Stamped with the device's local time in the current culture's format.
