@@ -50,7 +50,6 @@ namespace formbuilder.adapters
         /// The order of this array is the order of the tabs.
         /// </summary>
         private FormCategory[] formCategories;
-        private FragmentManager fragmentManager;
         private readonly Dictionary<int, FormListFragment> registeredFragments = new Dictionary<int, FormListFragment>();
 
         /// <summary>
@@ -64,7 +63,6 @@ namespace formbuilder.adapters
             : base(fm)
         {
             this.formCategories = formCategories;
-            this.fragmentManager = fm;
         }
 
         /// <summary>

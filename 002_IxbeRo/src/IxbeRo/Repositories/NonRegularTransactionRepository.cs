@@ -25,9 +25,9 @@ namespace IxbeRo.Repositories
             _logger = logger;
 		}
 
-		public void WriteauditRecord (NonRegularTransaction tran, DateTime cancelDateTime, bool isDiscountTran)
+		public void WriteauditRecord (NonRegularTransaction tran, DateTime cancelDateTime, bool isDiscountTran, Connection connection)
 		{
-			new AuditRepository (Connection).MakeAudit (tran.AgentNumber, 
+			new AuditRepository (connection).MakeAudit (tran.AgentNumber, 
 				PrepareDescription (tran, isDiscountTran), 
 				AuditRecord.AuditTypes.Cancel, cancelDateTime);
 		}
@@ -85,14 +85,14 @@ namespace IxbeRo.Repositories
 			return desc.ToString();
 		}
 
-		bool Cancel (NonRegularTransaction tranToDelete)
+		bool Cancel (NonRegularTransaction tranToDelete, Connection connection)
 		{
 			IEnumerable<SqliteParameter> parameters;
 
 			string query = GetQueryForDeletingNonRegularTransaction (tranToDelete, out parameters);
 
 			// Success means exactly one row was deleted; zero or several rows count as failure.
-			return Connection.ExecuteNonQueryIntResult (query, parameters.ToArray ()) == 1;
+			return connection.ExecuteNonQueryIntResult (query, parameters.ToArray ()) == 1;
 		}
         
 		private string GetQueryForDeletingNonRegularTransaction (NonRegularTransaction tranToDelete, 
@@ -128,10 +128,10 @@ namespace IxbeRo.Repositories
 			DateTime cancelDateTime = DateTime.Now;
 
 			try {
-				if (!Cancel (tran))
+				if (!Cancel (tran, conn))
 					throw new Exception ("Could not cancel transaction)");
 
-				WriteauditRecord (tran, cancelDateTime, false);
+				WriteauditRecord (tran, cancelDateTime, false, conn);
 
 				// for additional stuff that may be required
 				transactionalCode.RaiseIfNotNull(tran);
@@ -640,14 +640,10 @@ namespace IxbeRo.Repositories
          
             DateTime voidDateTime = DateTime.Now;            
             // The delete and the audit run on the connection argument.
-            IEnumerable<SqliteParameter> parameters;
-            string query = GetQueryForDeletingNonRegularTransaction(transaction, out parameters);
-            voidEntireTransactions = connection.ExecuteNonQueryIntResult(query, parameters.ToArray()) == 1;
+            voidEntireTransactions = Cancel(transaction, connection);
             _logger.Info(string.Format("after Cancel(transactionToVoid) : {0}", voidEntireTransactions));
             if (voidEntireTransactions)
-                new AuditRepository(connection).MakeAudit(transaction.AgentNumber,
-                    PrepareDescription(transaction, false),
-                    AuditRecord.AuditTypes.Cancel, voidDateTime);
+                WriteauditRecord(transaction, voidDateTime, false, connection);
             
             return voidEntireTransactions;
         }

@@ -341,7 +341,7 @@ namespace IxbeRo.Repositories
             bool func_success = false;
             DateTime cancelDateTime = DateTime.Now;
             // The delete runs on the connection parameter, as does the following policy update.
-            func_success = (connection.ExecuteNonQueryIntResult(this.GetQueryForDeletingRegularTransaction(transactionToVoid)) == 1);
+            func_success = Cancel(transactionToVoid, connection);
             _logger.Info(string.Format("after Cancel(transactionToVoid) : {0}", func_success));
             if (func_success)
             {
@@ -365,10 +365,10 @@ namespace IxbeRo.Repositories
         /// </summary>
         /// <param name="tranToDelete"></param>
         /// <returns></returns>
-        private bool Cancel(Transaction tranToDelete)
+        private bool Cancel(Transaction tranToDelete, Connection connection)
         {
             string query = this.GetQueryForDeletingRegularTransaction(tranToDelete);
-            int result = Connection.ExecuteNonQueryIntResult(query);
+            int result = connection.ExecuteNonQueryIntResult(query);
             return (result == 1); 
         }
 
