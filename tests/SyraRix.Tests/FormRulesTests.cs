@@ -24,19 +24,19 @@ namespace SyraRix.Tests
 
         static bool ValidWith(IControl control, params string[] texts)
         {
-            var edits = Edits(control).ToList();
+            var edits = Views<EditText>(control).ToList();
             for (int i = 0; i < texts.Length; i++)
                 edits[i].Text = texts[i];
             return control.IsValid();
         }
 
-        static System.Collections.Generic.IEnumerable<EditText> Edits(View view)
+        static System.Collections.Generic.IEnumerable<T> Views<T>(View view) where T : View
         {
-            if (view is EditText edit)
-                yield return edit;
+            if (view is T found)
+                yield return found;
             else if (view is ViewGroup group)
                 for (int i = 0; i < group.ChildCount; i++)
-                    foreach (var child in Edits(group.GetChildAt(i)))
+                    foreach (var child in Views<T>(group.GetChildAt(i)))
                         yield return child;
         }
 
@@ -107,7 +107,7 @@ namespace SyraRix.Tests
                 var questions = Control(@"{ ""type"": ""MultiSelect"", ""id"": ""health"", ""required"": true, ""options"": [ { ""text"": ""Yes"" }, { ""text"": ""No"" } ],
                     ""items"": [ { ""id"": ""q1"", ""text"": ""One?"" }, { ""id"": ""q2"", ""text"": ""Two?"" } ],
                     ""dependencies"": [ { ""id"": ""details"", ""controls"": [ { ""type"": ""TextField"", ""id"": ""why"", ""required"": true } ], ""criteria"": { ""type"": ""selection"", ""option"": ""Yes"", ""min"": 2 } } ] }");
-                var buttons = Buttons(questions).ToList();
+                var buttons = Views<RadioButton>(questions).ToList();
                 buttons[0].Checked = true;
                 Assert.False(questions.IsValid());
                 buttons[3].Checked = true;
@@ -121,16 +121,6 @@ namespace SyraRix.Tests
                 Assert.True(questions.IsValid());
                 Assert.Equal("No", (string)questions.AsJson()["data"]["q1"]);
             }
-        }
-
-        static System.Collections.Generic.IEnumerable<RadioButton> Buttons(View view)
-        {
-            if (view is RadioButton button)
-                yield return button;
-            else if (view is ViewGroup group)
-                for (int i = 0; i < group.ChildCount; i++)
-                    foreach (var child in Buttons(group.GetChildAt(i)))
-                        yield return child;
         }
 
         static JsonValue Form(string pages, string data = "{}") => JsonValue.Parse(@"{ ""controls"": " + pages + @", ""data"": " + data + " }");
