@@ -131,6 +131,10 @@ namespace SyraRix.Tests
                 Assert.True(cursor.MoveToFirst());
                 var data = (JsonObject)JsonValue.Parse(cursor.GetString(0))["data"];
                 Assert.NotEmpty((string)data["image_id_card"]["encoding"]);
+                // The camera's 640x480 picture is fitted to 600 on its longer side.
+                var photo = Convert.FromBase64String((string)data["image_id_card"]["encoding"]);
+                var bitmap = Android.Graphics.BitmapFactory.DecodeByteArray(photo, 0, photo.Length);
+                Assert.Equal(new[] { 600, 450 }, new[] { bitmap.Width, bitmap.Height });
                 Assert.NotEmpty((string)data["other_image_1"]["encoding"]);
                 Assert.Equal("25", (string)data["amount_paid_with_application"]["value"]);
                 Assert.Equal(FormProvider.Constants.STATUS_COMPLETED, cursor.GetInt(1));

@@ -277,11 +277,11 @@ namespace SyraRix.Utils
 			// and height is derived.
 			if (heightScalingFactor > widthScalingFactor)
 			{
-				maxWidth = Convert.ToInt32((((double) imageWidth / (double) imageHeight) * maxHeight));
+				maxHeight = Convert.ToInt32((((double) imageHeight / (double) imageWidth) * maxWidth));
 			}
 			else
 			{
-				maxHeight = Convert.ToInt32((((double) imageHeight / (double) imageWidth) * maxWidth));
+				maxWidth = Convert.ToInt32((((double) imageWidth / (double) imageHeight) * maxHeight));
 			}
 
 			using (var bitmap = filepath.GetSampledBitmap(imageHeight, imageWidth, maxHeight, maxWidth))
