@@ -32,6 +32,17 @@ namespace SyraRix.Tests
             using (new Phone())
                 Assert.Equal(5, Forms());
             using (new Phone(keepData: true))
+            {
+                Assert.Equal(5, Forms());
+                // A table left with only a blank form is seeded again at the next start.
+                var db = new formbuilder.repositories.DatabaseHelper(Application.Context).WritableDatabase;
+                var blank = new Android.Content.ContentValues();
+                blank.Put("json", "{}");
+                blank.Put("status", formbuilder.repositories.FormProvider.Constants.STATUS_BLANK);
+                db.Delete("forms", null, null);
+                db.Insert("forms", null, blank);
+            }
+            using (new Phone(keepData: true))
                 Assert.Equal(5, Forms());
         }
     }

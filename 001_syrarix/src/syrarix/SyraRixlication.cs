@@ -49,6 +49,9 @@ namespace SyraRix
         {
             var dbHelper = new formbuilder.repositories.DatabaseHelper(this);
             SQLiteDatabase db = dbHelper.WritableDatabase;
+            // The blank forms of the last session go first, so a table that held only those is
+            // seeded now.
+            db.Delete("forms", "status=" + 5, null);
             ICursor c = db.RawQuery("SELECT COUNT(0) FROM forms", null);
             try
             {
@@ -72,9 +75,6 @@ namespace SyraRix
                 // propagates out of OnCreate.
                 c.Close();
             }
-            // This runs on every launch, after the count. A table holding only status-5 rows is
-            // therefore emptied now and seeded only on the next launch.
-            db.Delete("forms", "status=" + 5, null);
         }
 
         /// <summary>
