@@ -405,13 +405,13 @@ namespace SyraRix
         void PullForms(AgentInfo agent)
         {
             var json = PullFormsJSON(agent);
+            var data = (from JsonValue entry in json[COMPLETED_APPS_JSON_KEY] select ContentValuesFrom(entry, FormApplication.STATUS_IN_PROGRESS)).ToList();
+            data.AddRange(from JsonValue entry in json[PROCESSED_APPS_JSON_KEY] select ContentValuesFrom(entry, FormApplication.STATUS_PROCESSED));
+
             ContentResolver.Delete(formbuilder.repositories.FormProvider.Constants.CONTENT_URI, "status IN (?,?,?)", 
                 new[] { FormApplication.STATUS_IN_PROGRESS.ToString(),
                         FormApplication.STATUS_COMPLETED.ToString(),
                         FormApplication.STATUS_PROCESSED.ToString() });
-
-            var data = (from JsonValue entry in json[COMPLETED_APPS_JSON_KEY] select ContentValuesFrom(entry, FormApplication.STATUS_IN_PROGRESS)).ToList();
-            data.AddRange(from JsonValue entry in json[PROCESSED_APPS_JSON_KEY] select ContentValuesFrom(entry, FormApplication.STATUS_PROCESSED));
             ContentResolver.BulkInsert(formbuilder.repositories.FormProvider.Constants.CONTENT_URI, data.ToArray());
         }
 
