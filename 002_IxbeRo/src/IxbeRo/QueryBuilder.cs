@@ -42,11 +42,11 @@ namespace IxbeRo
 
         /// <summary>
         /// With greaterThanZero true it gives " length(RTrim(col)) &gt; 0 ". With false it gives "
-        /// length(RTrim(col) = 0", which closes one bracket fewer than it opens.
+        /// length(RTrim(col)) = 0".
         /// </summary>
         public static string AddLengthFunction(string colName, bool greaterThanZero)
         {
-            string lastPart = greaterThanZero ? ")) > 0 " : ") = 0";
+            string lastPart = greaterThanZero ? ")) > 0 " : ")) = 0";
             return " length(RTrim(" + colName + lastPart;
         }
 
@@ -383,8 +383,8 @@ namespace IxbeRo
 
 		/// <summary>
 		/// This assumes the caller's join gives the PolicyLoans table the alias "pol". The two
-		/// extra columns have no trailing comma, so anything selected afterwards ends up in front
-		/// of the list without a separator.
+		/// extra columns end with a comma like the others, so anything selected afterwards follows
+		/// them.
 		/// </summary>
 		public void SelectAllOtherBusinessItemsWithPONames(OtherBusinessTable otherBusiness, PolicyLoansTable policyLoans, bool areDistinct)
 		{
@@ -402,7 +402,7 @@ namespace IxbeRo
 			// PolicyLoans policTable to join here
 			var pName = "pol";
 			sb.Append (string.Format (" {0}.{1} AS {1} ", pName, PolicyLoansTable.Columns.POName.Name));
-			sb.Append (string.Format (" ,{0}.{1} AS {1} ", pName, PolicyLoansTable.Columns.PolicyPlan.Name));
+			sb.Append (string.Format (" ,{0}.{1} AS {1}, ", pName, PolicyLoansTable.Columns.PolicyPlan.Name));
 
 			_select += sb.ToString();
 		}
