@@ -53,9 +53,8 @@ namespace PelvoFen.Domain.Calculator
 		}
 
 		/// <summary>
-		/// Equality and hash use Name only; Number is ignored. The Cancer First Diagnosis, Heart
-		/// Care and Radiotherapy variants therefore compare equal to each other. CancerBase and
-		/// CancerSecondary stay distinct only because of the trailing period in the secondary name.
+		/// Equality uses Name and Number, so the variants of one form that share a name (Cancer
+		/// First Diagnosis, Heart Care, Radiotherapy) stay distinct; the hash uses Name only.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
@@ -74,7 +73,7 @@ namespace PelvoFen.Domain.Calculator
 			if (other == null) {
 				return false;
 			}
-			return Name.Equals (other.Name);
+			return Name.Equals (other.Name) && Number.Equals (other.Number);
 		}
 
 		public override int GetHashCode()
